@@ -1,0 +1,6 @@
+namespace UnityARInterface
+{
+    public class BELVIRIA_ARController : ARController
+    {
+    }
+}
