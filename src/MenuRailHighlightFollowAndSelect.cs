@@ -67,17 +67,13 @@ public class MenuRailHighlightFollowAndSelect : MonoBehaviour
         }
 
         int index = GetAreaIndexByName(state.ToString());
-        // A repeated index is skipped, and -1 is stored too, so an unknown state does not clear
-        // the bar.
+        // A repeated index is skipped; an unknown state (-1) clears the bar.
         if (_lastHighlightStateIndex == index)
         {
             return;
         }
 
-        if (index >= 0)
-        {
-            _highlightBar.OnSelectionChanged(index >= 0 ? _areasSwitchInfo[index].RailAngle : -1.0f);
-        }
+        _highlightBar.OnSelectionChanged(index >= 0 ? _areasSwitchInfo[index].RailAngle : -1.0f);
 
         _lastHighlightStateIndex = index;
     }

@@ -104,8 +104,8 @@ public class TouchScale : SingletonBehaviour<TouchScale> {
     if (array == null || array.Length == 0) {
       return 0;
     }
-    // Floors rather than rounds, so a position of 2.9 still picks index 2.
-    int nearest = Mathf.Clamp(Mathf.FloorToInt(value), 0, array.Length - 1);
+    // Rounds to the nearest index, so a position of 2.9 picks index 3.
+    int nearest = Mathf.Clamp(Mathf.RoundToInt(value), 0, array.Length - 1);
     return nearest;
   }
 }
