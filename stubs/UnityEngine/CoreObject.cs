@@ -60,7 +60,7 @@ namespace UnityEngine
 
     public partial class ScriptableObject : Object
     {
-        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
+        public static ScriptableObject CreateInstance(Type type) { return Runtime.InitSerialized((ScriptableObject)Activator.CreateInstance(type, true)); }
         public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
     }
 
@@ -118,7 +118,7 @@ namespace UnityEngine
                 if (!(_transform is RectTransform)) Runtime.SwapToRectTransform(this);
                 return _transform;
             }
-            Component c = (Component)Activator.CreateInstance(type, true);
+            Component c = Runtime.InitSerialized((Component)Activator.CreateInstance(type, true));
             c._gameObject = this;
             _components.Add(c);
             Runtime.Added(c);

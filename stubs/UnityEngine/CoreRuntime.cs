@@ -359,8 +359,26 @@ namespace UnityEngine
         internal static bool Serialized(FieldInfo f)
         {
             if (f.IsStatic || f.IsLiteral || f.IsInitOnly && f.DeclaringType.Assembly != s_engine) return false;
-            if (f.DeclaringType.Assembly == s_engine) return !f.Name.Contains("k__BackingField") || f.DeclaringType.Namespace != "UnityEngine";
+            if (f.DeclaringType.Assembly == s_engine) return true;
             return f.IsPublic && !f.IsNotSerialized || f.IsDefined(typeof(SerializeField), false);
+        }
+
+        // As Unity's serializer does, serialized strings, arrays, lists and [Serializable] classes of the project's
+        // types are never null.
+        internal static T InitSerialized<T>(T obj, int depth = 0)
+        {
+            for (Type t = obj.GetType(); t != null && t.Assembly != s_engine; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type ft = f.FieldType;
+                    if (!Serialized(f) || f.GetValue(obj) != null || typeof(Object).IsAssignableFrom(ft) || typeof(Delegate).IsAssignableFrom(ft)) continue;
+                    if (ft == typeof(string)) f.SetValue(obj, "");
+                    else if (ft.IsArray) f.SetValue(obj, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(obj, Activator.CreateInstance(ft));
+                    else if (ft.IsClass && !ft.IsAbstract && !ft.IsGenericType && (ft.IsSerializable || ft.Assembly == s_engine) && depth < 7 && ft.GetConstructor(Type.EmptyTypes) != null)
+                        f.SetValue(obj, InitSerialized(Activator.CreateInstance(ft), depth + 1));
+                }
+            return obj;
         }
 
         static void CopyFields(object from, object to, Dictionary<object, object> map, int depth)
