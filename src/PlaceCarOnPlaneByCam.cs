@@ -84,7 +84,7 @@ public class PlaceCarOnPlaneByCam : ARBase
 
     void LateUpdate()
     {
-        var isOverUIElem = Input.GetMouseButton(0) && EventSystemExt.IsPointerOverUIObject(Input.mousePosition);
+        var isOverUIElem = (Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)) && EventSystemExt.IsPointerOverUIObject(Input.mousePosition);
         // Stops once a main plane is set, and ignores touches on UI so a button press never drops
         // the car.
         if (isOverUIElem || _isMainPlaneInitialized)

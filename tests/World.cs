@@ -13,6 +13,9 @@ using Xunit;
 // Every test starts from a fresh engine and fresh device stand-ins.
 public abstract class World
 {
+    // The proxy is read once by the first web request, so the server is up before any test runs.
+    static World() { Server.Start(); }
+
     protected World()
     {
         Engine.Reset();
@@ -61,7 +64,7 @@ public static class Server
         Process server = Process.Start(new ProcessStartInfo("dotnet", $"exec \"{dll}\" {port} \"{s_content}\"") { RedirectStandardOutput = true });
         AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
         server.StandardOutput.ReadLine();
-        server.BeginOutputReadLine();
+        _ = server.StandardOutput.ReadToEndAsync();
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
     }
 
