@@ -92,6 +92,7 @@ static string Run(string[] a, string rest)
             BatteryStatus battery = SystemInfo.batteryStatus;
             SystemLanguage language = Application.systemLanguage;
             NetworkReachability network = Application.internetReachability;
+            if (a[1] == "relocalizing") { Engine.Find("RelocalizingOverlay").SetActive(a[2] == "on"); break; }
             if (a[1] == "memory") memory = int.Parse(a[2]);
             else if (a[1] == "battery") { level = F(2); battery = a.Length > 3 ? Enum.Parse<BatteryStatus>(a[3], true) : battery; }
             else if (a[1] == "network") network = a[2] == "none" ? NetworkReachability.NotReachable : a[2] == "mobile" ? NetworkReachability.ReachableViaCarrierDataNetwork : NetworkReachability.ReachableViaLocalAreaNetwork;

@@ -82,6 +82,12 @@ public static class Scenes
         drivePlane.layer = PlaneLayer;
         drivePlane.AddComponent<BoxCollider>().size = new Vector3(1000, 0.01f, 1000);
         W(Add<ARExperienceController>("ARExperience"), "_carPlacer", placer);
+        // The AR device shows its relocalization overlay while tracking is lost; showing it starts the restart timer.
+        var relocalizer = Add<CustomRelocalizingOverlay>("Relocalizer");
+        relocalizer.m_relocalizationOverlay = Go("RelocalizingOverlay", null, false);
+        var shown = relocalizer.m_relocalizationOverlay.AddComponent<OnEnableDisableEvent>();
+        Engine.Listen(shown, "_onEnable", relocalizer.StartTimer);
+        Engine.Listen(shown, "_onDisable", relocalizer.ResetTimer);
 
         // The car: body, wheels, tires, config, drive parts, modes and the ring menu.
         GameObject car = Go("Car");
