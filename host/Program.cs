@@ -70,6 +70,7 @@ static string Run(string[] a, string rest)
             Frames(0.1f);
             break;
         case "plane":
+            if (a.Length == 2) { ARDevice.RemovePlane(a[1]); Frames(0); break; }
             Vector3 center = new Vector3(F(2), F(3), F(4));
             if (!ARDevice.UpdatePlane(a[1], center, P(5), Quaternion.identity) && !ARDevice.AddPlane(a[1], center, P(5), Quaternion.identity))
                 return "error: plane detection is off";

@@ -61,8 +61,6 @@ namespace StandIn
 
         public static void SetLightEstimation(bool on) { Device._lightEstimation = on; }
 
-        public static void SetRunning(bool running) { Device.IsRunning = running; }
-
         public static void SetCameraPose(Vector3 devicePosition, Quaternion deviceRotation)
         {
             ARController c = Object.FindObjectOfType<ARController>();

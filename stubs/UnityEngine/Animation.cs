@@ -15,10 +15,7 @@ namespace UnityEngine
         public float GetFloat(string name) => Get<float>(name);
         public void SetBool(string name, bool value) => P[name] = value;
         public bool GetBool(string name) => Get<bool>(name);
-        public void SetInteger(string name, int value) => P[name] = value;
-        public int GetInteger(string name) => Get<int>(name);
         public void SetTrigger(string name) => P[name] = true;
-        public void ResetTrigger(string name) => P[name] = false;
 
         internal void SetTime(int layer, float normalizedTime) => (_times ??= new Dictionary<int, float>())[layer] = normalizedTime;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>

@@ -35,7 +35,6 @@ namespace UnityEngine
             }
             set => _proj = value;
         }
-        public void ResetProjectionMatrix() => _proj = null;
 
         // Camera space is right-handed: the camera looks down -z; scale is ignored.
         public Matrix4x4 worldToCameraMatrix =>

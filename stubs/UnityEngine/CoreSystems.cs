@@ -18,7 +18,6 @@ namespace UnityEngine
         public static float unscaledTime { get; internal set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get { return Runtime.FrameCount; } }
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -50,11 +49,8 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return s_mouseHeld[button]; }
         public static bool GetMouseButtonDown(int button) { return s_mouseDown[button]; }
         public static bool GetMouseButtonUp(int button) { return s_mouseUp[button]; }
-        public static bool GetKey(KeyCode key) { return s_keysHeld.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return s_keysDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_keysUp.Contains(key); }
         public static float GetAxisRaw(string axisName) { return axisName == "Mouse ScrollWheel" ? s_scroll : 0f; }
-        public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
     }
 
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
@@ -63,7 +59,6 @@ namespace UnityEngine
     {
         public static int width { get; internal set; } = 1080;
         public static int height { get; internal set; } = 2400;
-        public static float dpi { get; internal set; } = 420f;
         internal static Rect? s_safeArea;
         public static Rect safeArea { get { return s_safeArea ?? new Rect(0, 0, width, height); } }
         public static bool fullScreen { get; set; } = true;
@@ -125,7 +120,6 @@ namespace UnityEngine
         public static void LogException(Exception exception) { Write("Exception", exception); }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 
     public static class ColorUtility
@@ -152,8 +146,6 @@ namespace UnityEngine
         }
         internal static void Unload() { s_values = null; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static void SetString(string key, string value) { Values[key] = value; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out object v) ? Convert.ToString(v) : defaultValue; }
         public static void SetInt(string key, int value) { Values[key] = value; }
@@ -192,7 +184,6 @@ namespace UnityEngine
             return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_settings);
         }
         public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, s_settings); }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) { JsonConvert.PopulateObject(json, objectToOverwrite, s_settings); }
     }
 }
 

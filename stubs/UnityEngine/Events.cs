@@ -14,7 +14,6 @@ namespace UnityEngine.Events
 
         public void AddListener(D call) { m_Calls.Add(call); }
         public void RemoveListener(D call) { m_Calls.RemoveAll(c => c == call); }
-        public void RemoveAllListeners() { m_Calls.Clear(); }
     }
 
     [Serializable]

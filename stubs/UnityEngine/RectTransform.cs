@@ -80,14 +80,6 @@ namespace UnityEngine
             }
         }
 
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            Rect r = rect;
-            fourCornersArray[0] = TransformPoint(new Vector3(r.x, r.y));
-            fourCornersArray[1] = TransformPoint(new Vector3(r.x, r.y + r.height));
-            fourCornersArray[2] = TransformPoint(new Vector3(r.x + r.width, r.y + r.height));
-            fourCornersArray[3] = TransformPoint(new Vector3(r.x + r.width, r.y));
-        }
     }
 
     // Screen space overlay: a root canvas sits at the screen centre, world units are screen pixels.

@@ -65,19 +65,16 @@ namespace UnityEngine
         }
 
         T Get<T>(string n) => _values.TryGetValue(n, out var v) && v is T t ? t : default;
-        public bool HasProperty(string name) => _values.ContainsKey(name);
         public void SetFloat(string name, float value) => _values[name] = value;
         public float GetFloat(string name) => Get<float>(name);
         public void SetColor(string name, Color value) => _values[name] = value;
         public Color GetColor(string name) => Get<Color>(name);
         public void SetVector(string name, Vector4 value) => _values[name] = value;
-        public Vector4 GetVector(string name) => Get<Vector4>(name);
         public void SetTexture(string name, Texture value) => _values[name] = value;
         public Texture GetTexture(string name) => Get<Texture>(name);
         public void SetTextureOffset(string name, Vector2 value) => _values[name + "_Offset"] = value;
         public Vector2 GetTextureOffset(string name) => Get<Vector2>(name + "_Offset");
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
         public void EnableKeyword(string keyword) => _keywords.Add(keyword);
         public void DisableKeyword(string keyword) => _keywords.Remove(keyword);
