@@ -103,6 +103,7 @@ public class TKOneFingerRotationRecognizer : TKAbstractGestureRecognizer
     // Degrees the finger turned about targetPosition since the last frame, counter-clockwise on screen positive.
     public float deltaRotation;
     float _angle;
+    bool _recognized;
 
     public event Action<TKOneFingerRotationRecognizer> gestureRecognizedEvent;
     public event Action<TKOneFingerRotationRecognizer> gestureCompleteEvent;
@@ -117,6 +118,7 @@ public class TKOneFingerRotationRecognizer : TKAbstractGestureRecognizer
     {
         _angle = Angle();
         deltaRotation = 0f;
+        _recognized = false;
     }
 
     protected override void Moved(bool moved)
@@ -124,11 +126,14 @@ public class TKOneFingerRotationRecognizer : TKAbstractGestureRecognizer
         float a = Angle();
         deltaRotation = Mathf.DeltaAngle(_angle, a);
         _angle = a;
-        if (moved) gestureRecognizedEvent?.Invoke(this);
+        if (!moved) return;
+        _recognized = true;
+        gestureRecognizedEvent?.Invoke(this);
     }
 
+    // Only a touch that turned completes the gesture; a plain tap does not.
     protected override void Ended(bool lifted)
     {
-        gestureCompleteEvent?.Invoke(this);
+        if (_recognized) gestureCompleteEvent?.Invoke(this);
     }
 }
