@@ -19,7 +19,7 @@ Engine.SetDevice(4096, 0.8f, BatteryStatus.Discharging, SystemLanguage.English, 
 Engine.SetPlatform(RuntimePlatform.Android);
 Engine.SetPaths(null, Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
 Scenes.Register();
-Engine.LoadScene("Launcher");
+Engine.LoadSceneNow("Launcher");
 Console.WriteLine("host: ready (data in " + data + ")");
 
 string line;
@@ -31,7 +31,7 @@ while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
     try { Console.WriteLine(Run(a, rest)); }
     catch (Exception e) { Console.WriteLine("error: " + e.Message); }
 }
-if (!Engine.QuitRequested) Engine.Quit();
+Engine.QuitApp();
 Console.WriteLine("host: quit");
 
 static string Run(string[] a, string rest)
@@ -93,7 +93,7 @@ static string Run(string[] a, string rest)
             BatteryStatus battery = SystemInfo.batteryStatus;
             SystemLanguage language = Application.systemLanguage;
             NetworkReachability network = Application.internetReachability;
-            if (a[1] == "relocalizing") { Engine.Find("RelocalizingOverlay").SetActive(a[2] == "on"); break; }
+            if (a[1] == "relocalizing") { Engine.FindAny("RelocalizingOverlay").SetActive(a[2] == "on"); break; }
             if (a[1] == "memory") memory = int.Parse(a[2]);
             else if (a[1] == "battery") { level = F(2); battery = a.Length > 3 ? Enum.Parse<BatteryStatus>(a[3], true) : battery; }
             else if (a[1] == "network") network = a[2] == "none" ? NetworkReachability.NotReachable : a[2] == "mobile" ? NetworkReachability.ReachableViaCarrierDataNetwork : NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -102,7 +102,7 @@ static string Run(string[] a, string rest)
             break;
         case "text": return Find(rest).GetComponentInChildren<Text>().text;
         case "state": return Status();
-        case "quit": Engine.Quit(); break;
+        case "quit": Engine.QuitApp(); break;
         default: return "error: unknown command " + a[0];
     }
     return Engine.QuitRequested ? "quit requested" : "ok";

@@ -60,7 +60,7 @@ public class J20_DriveVisuals : Parts
             Set(arrow, "_targetTransform", Go("Target").transform);
             Set(arrow, "_rotationSpeed", 10f);
         });
-        Find("Target").transform.position = new Vector3(0, 2, 10);
+        FindAny("Target").transform.position = new Vector3(0, 2, 10);
         Frame();
         Near(30f, arrow.transform.eulerAngles.z, 0.1f);
         Wait(1f);
@@ -150,7 +150,7 @@ public class J29_Relocalizing : Parts
             reloc = Add<CustomRelocalizingOverlay>("Relocalizing");
             reloc.m_relocalizationOverlay = Go("Overlay");
         });
-        LoadScene("Main");
+        LoadSceneNow("Main");
         reloc.StartTimer();
         Wait(59f);
         Equal(1, loads);

@@ -28,7 +28,7 @@ public class J27_ObjectHelpers : Parts
             Set(f, "_followMe", Go("Car").transform);
             Set(f, "_offset", Vector3.up);
         });
-        Find("Car").transform.position = new Vector3(1, 0, 2);
+        FindAny("Car").transform.position = new Vector3(1, 0, 2);
         Frame();
         Near(new Vector3(1, 1, 2), f.transform.position);
     }
@@ -124,12 +124,12 @@ public class J27_ObjectHelpers : Parts
             Go("B", c.transform);
         });
         Frame();
-        False(Find("B").activeSelf);
+        False(FindAny("B").activeSelf);
         c.ActivateChild("A");
         c.ActivateChild("B");
         c.ActivateChild("None");
         Frame();
-        Equal((false, true), (Find("A").activeSelf, Find("B").activeSelf));
+        Equal((false, true), (FindAny("A").activeSelf, FindAny("B").activeSelf));
         StartsWith("0 B fps:", c.__text.text);
     }
 }
@@ -159,9 +159,9 @@ public class J28_UIHelpers : Parts
             Set(ui, "_levelImage", Add<Image>("Level"));
             Set(ui, "_levelLabel", Add<Text>("Label"));
         });
-        Image level = Find("Level").GetComponent<Image>();
-        Text label = Find("Label").GetComponent<Text>();
-        GameObject charging = Find("Charging");
+        Image level = FindAny("Level").GetComponent<Image>();
+        Text label = FindAny("Label").GetComponent<Text>();
+        GameObject charging = FindAny("Charging");
         Equal((true, false, 0.57f, "57"), (level.gameObject.activeSelf, charging.activeSelf, level.fillAmount, label.text));
         Battery(0.4f, BatteryStatus.Discharging);
         Wait(1.5f);
@@ -243,7 +243,7 @@ public class J28_UIHelpers : Parts
         Notched();
         Build(() => Go("Safe", null, typeof(CanvasScaler), typeof(CanvasScreenSafeArea)));
         Frame();
-        Equal(new Vector2(900, 1800), Find("Safe").GetComponent<CanvasScaler>().referenceResolution);
+        Equal(new Vector2(900, 1800), FindAny("Safe").GetComponent<CanvasScaler>().referenceResolution);
     }
 
     [Fact]

@@ -114,8 +114,8 @@ public class J14_MenuMeshesAndText : Parts
             c._menuMaterial = menu;
         });
         Frame();
-        Mesh disc = Find("Platform").GetComponent<MeshFilter>().sharedMesh, ring = Find("Menu").GetComponent<MeshFilter>().sharedMesh;
-        Same(podest, Find("Platform").GetComponent<MeshRenderer>().sharedMaterial);
+        Mesh disc = FindAny("Platform").GetComponent<MeshFilter>().sharedMesh, ring = FindAny("Menu").GetComponent<MeshFilter>().sharedMesh;
+        Same(podest, FindAny("Platform").GetComponent<MeshRenderer>().sharedMaterial);
         Equal(64 * 3, disc.triangles.Length);
         Near(2.5f, disc.vertices.Max(v => v.magnitude));
         // 4 areas of floor(64/4+1) = 17 quads plus one contrast quad each; one text row per area
@@ -156,7 +156,7 @@ public class J14_MenuMeshesAndText : Parts
         text.ShowCarModes("B");
         Color tint = Color.yellow;
         tint.a = 0;
-        Equal((true, false, Color.white, FontStyles.Bold), (text.gameObject.activeSelf, Find("Intro").activeSelf, a.color, a.fontStyle));
+        Equal((true, false, Color.white, FontStyles.Bold), (text.gameObject.activeSelf, FindAny("Intro").activeSelf, a.color, a.fontStyle));
         Equal((Color.yellow, FontStyles.Underline, tint), (b.color, b.fontStyle, b.transform.GetChild(0).GetComponent<Renderer>().material.GetColor("_TintColor")));
         Equal((Color.gray, Color.red), (text._materialMenuDots.material.color, text._materialMenuHighlight.material.color));
     }

@@ -9,7 +9,7 @@ using State = UIScreenController.ScreenState;
 // Builds the main scene as the host does and goes through start, scan, place and resize to Explore.
 public abstract class InExplore : World
 {
-    protected static GameObject F(string name) => Engine.Find(name);
+    protected static GameObject F(string name) => Engine.FindAny(name);
     protected static T C<T>(string name) => F(name).GetComponent<T>();
     protected static void Click(string name, float wait = 1.5f) { Engine.Click(F(name)); Engine.Wait(wait); }
     protected static State Screen => UIScreenController.Instance.CurrentState;

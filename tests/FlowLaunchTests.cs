@@ -17,14 +17,14 @@ public class FlowLaunchTests : World
     {
         Engine.SetDevice(memory, 0.8f, BatteryStatus.Discharging, SystemLanguage.English, network);
         Scenes.Register();
-        Engine.LoadScene("Launcher");
+        Engine.LoadSceneNow("Launcher");
     }
 
     [Fact]
     public void J01_launch_downloads_content_shows_progress_and_loads_main()
     {
         Launch();
-        Material logo = Engine.Find("Splash/Logo").GetComponent<Image>().material;
+        Material logo = Engine.FindAny("Splash/Logo").GetComponent<Image>().material;
         float blend = 0;
         Until(() =>
         {
@@ -36,7 +36,7 @@ public class FlowLaunchTests : World
         Assert.Equal("1", PlayerPrefs.GetString("CachedContentVersion"));
         Assert.True(File.Exists(Data("initialResponse.json")) && File.Exists(Data("de.json")));
         Assert.Equal("1", File.ReadAllText(Data("de.json.meta")));
-        Assert.NotNull(Engine.Find("Main/StartButton"));
+        Assert.NotNull(Engine.FindAny("Main/StartButton"));
     }
 
     [Fact]
@@ -47,7 +47,7 @@ public class FlowLaunchTests : World
         try
         {
             Launch();
-            Text text = Engine.Find("Splash/LoadingText").GetComponent<Text>();
+            Text text = Engine.FindAny("Splash/LoadingText").GetComponent<Text>();
             Until(InMain);
             Assert.Matches(@"^\d+\.\d\d of 120 MB$", text.text);
             Assert.False(PlayerPrefs.HasKey("CachedContentVersion"));
@@ -135,7 +135,7 @@ public class FlowLaunchTests : World
         Engine.Reset(data);
         Localization.Reset();
         Launch(NetworkReachability.ReachableViaCarrierDataNetwork);
-        Text text = Engine.Find("Splash/LoadingText").GetComponent<Text>();
+        Text text = Engine.FindAny("Splash/LoadingText").GetComponent<Text>();
         bool textShown = false;
         Until(() => { textShown |= text && text.isActiveAndEnabled; return InMain(); });
         Assert.False(textShown);

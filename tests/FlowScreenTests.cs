@@ -10,14 +10,14 @@ public class FlowScreenTests : World
 {
     UIScreenController _ui;
 
-    static GameObject F(string name) => Engine.Find(name);
+    static GameObject F(string name) => Engine.FindAny(name);
     static void Click(string name, float wait = 1.1f) { Engine.Click(F(name)); Engine.Wait(wait); }
     static bool Shown(string name) => F(name).activeInHierarchy;
 
     void Open()
     {
         Scenes.Register();
-        Engine.LoadScene("Main");
+        Engine.LoadSceneNow("Main");
         Engine.Wait(1f);
         _ui = UIScreenController.Instance;
     }

@@ -119,7 +119,7 @@ public class PlacementTests : World
         Assert.False(_car.activeSelf);
         Engine.Tap(Away);
         Assert.True(_car.activeSelf);
-        Transform plane = Engine.Find("ARPlane floor").transform;
+        Transform plane = Engine.FindAny("ARPlane floor").transform;
         Assert.Equal(1010f, plane.localScale.x);
         Assert.Equal(0.205f, _car.transform.position.y, 3);
         Assert.False(ARDevice.PlaneDetection);

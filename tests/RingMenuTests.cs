@@ -92,7 +92,7 @@ public class RingMenuTests : World
     {
         Rig(true);
         S asked = S.None;
-        Engine.Find("ItemDesignDNA").GetComponent<RaycastToTrigger>().OnInputStateChange.AddListener(s => asked = s);
+        Engine.FindAny("ItemDesignDNA").GetComponent<RaycastToTrigger>().OnInputStateChange.AddListener(s => asked = s);
         Engine.Wait(0.5f);
         Assert.Equal(0.25f, _ring._gameObjectTextBack.GetComponent<MeshRenderer>().material.mainTextureOffset.y, 3);
         Assert.Equal(FontStyle.Bold, _dna.fontStyle);

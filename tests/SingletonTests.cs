@@ -24,7 +24,7 @@ public class SingletonTests : World
         Assert.NotNull(lazy);
         Assert.Same(lazy, LazyOne.Instance);
         Engine.RegisterScene("Other", () => { });
-        Engine.LoadScene("Other");
+        Engine.LoadSceneNow("Other");
         Assert.True(first == null);
         Assert.Same(lazy, LazyOne.Instance);
     }
@@ -33,7 +33,7 @@ public class SingletonTests : World
     public void Lazy_singleton_is_null_after_quitting()
     {
         Assert.NotNull(QuittingOne.Instance);
-        Engine.Quit();
+        Engine.QuitApp();
         Assert.Null(QuittingOne.Instance);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the AR device (host side): the host and tests report planes, light, tracking and the camera pose here.
+// Stand-in for the AR device (host side): the host and tests report planes, light and the camera pose here.
 using System.Collections.Generic;
 using UnityARInterface;
 using UnityEngine;

@@ -38,13 +38,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Runtime.Clone(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Runtime.Clone(original, parent); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T clone = (T)Runtime.Clone(original, null);
-            Transform t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return clone;
-        }
 
         public static Object FindObjectOfType(Type type) { return Runtime.FindAll(type).FirstOrDefault(); }
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -235,12 +228,9 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
     public class PropertyAttribute : Attribute { }
     public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
     public class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
-    public class SpaceAttribute : PropertyAttribute { public SpaceAttribute(float height = 8) { } }
-    public class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute(int minLines = 3, int maxLines = 3) { } }
     public class RangeAttribute : PropertyAttribute
     {
         public readonly float min, max;
@@ -266,7 +256,6 @@ namespace UnityEngine
         public AddComponentMenu(string menuName, int order) { }
     }
     public class ExecuteInEditMode : Attribute { }
-    public class DisallowMultipleComponent : Attribute { }
     public class CreateAssetMenuAttribute : Attribute
     {
         public string menuName { get; set; }

@@ -29,13 +29,6 @@ namespace UnityEngine
         public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
         public override bool keepWaiting { get { return !_predicate(); } }
     }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting { get { return _predicate(); } }
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
@@ -54,7 +47,7 @@ namespace UnityEngine
         static readonly HashSet<Component> s_started = new HashSet<Component>();
         static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, float>> s_toDestroy = new List<KeyValuePair<Object, float>>();
-        static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
         internal static int s_deferWake;
         internal static readonly List<GameObject> s_deferred = new List<GameObject>();
         internal static int FrameCount;
@@ -83,14 +76,14 @@ namespace UnityEngine
         // Messages are found by name on the class and its bases, private ones too.
         static MethodInfo Method(Type type, string name, int argCount)
         {
-            if (s_methods.TryGetValue((type, name), out MethodInfo found)) return found;
+            if (s_methods.TryGetValue((type, name, argCount), out MethodInfo found)) return found;
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
             {
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == argCount);
                 if (found != null) break;
             }
-            return s_methods[(type, name)] = found;
+            return s_methods[(type, name, argCount)] = found;
         }
 
         internal static void Send(Component c, string message, object arg = null)
@@ -339,6 +332,7 @@ namespace UnityEngine
                 if (c is Transform || c._destroyed) continue;
                 Component copy = (Component)Activator.CreateInstance(c.GetType(), true);
                 copy._gameObject = go;
+                if (c is Behaviour b) ((Behaviour)copy)._enabled = b._enabled;
                 go._components.Add(copy);
                 map[c] = copy;
                 pairs.Add((c, copy));

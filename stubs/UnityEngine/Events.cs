@@ -8,7 +8,7 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
-    public abstract class ListenerList<D> where D : Delegate
+    public abstract class UnityEventBase<D> where D : Delegate
     {
         internal readonly List<D> m_Calls = new List<D>();
 
@@ -17,13 +17,13 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public class UnityEvent : ListenerList<UnityAction>
+    public class UnityEvent : UnityEventBase<UnityAction>
     {
         public void Invoke() { foreach (UnityAction c in m_Calls.ToArray()) c(); }
     }
 
     [Serializable]
-    public class UnityEvent<T0> : ListenerList<UnityAction<T0>>
+    public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>>
     {
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in m_Calls.ToArray()) c(arg0); }
     }

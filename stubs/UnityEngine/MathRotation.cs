@@ -69,21 +69,6 @@ namespace UnityEngine
             return r.sqrMagnitude < 1e-12f ? q : AngleAxis(Vector3.SignedAngle(q * Vector3.up, Vector3.Cross(f, r), f), f) * q;
         }
 
-        public static Quaternion FromToRotation(Vector3 from, Vector3 to)
-        {
-            var f = from.normalized; var t = to.normalized;
-            float d = Vector3.Dot(f, t);
-            if (d >= 1 - kEpsilon) return identity;
-            if (d <= -1 + kEpsilon)
-            {
-                var ax = Vector3.Cross(Vector3.right, f);
-                if (ax.sqrMagnitude < 1e-6f) ax = Vector3.Cross(Vector3.up, f);
-                return AngleAxis(180, ax);
-            }
-            var c = Vector3.Cross(f, t);
-            float s = MathF.Sqrt((1 + d) * 2);
-            return Normalize(new Quaternion(c.x / s, c.y / s, c.z / s, s / 2));
-        }
 
         public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
@@ -99,7 +84,6 @@ namespace UnityEngine
         }
         public Quaternion normalized => Normalize(this);
 
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             if (Dot(a, b) < 0) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
@@ -176,7 +160,6 @@ namespace UnityEngine
         public static Vector4 operator *(Matrix4x4 m, Vector4 v) => new Vector4(
             Vector4.Dot(m.GetRow(0), v), Vector4.Dot(m.GetRow(1), v), Vector4.Dot(m.GetRow(2), v), Vector4.Dot(m.GetRow(3), v));
 
-        public Matrix4x4 transpose => new Matrix4x4(GetRow(0), GetRow(1), GetRow(2), GetRow(3));
         public Matrix4x4 inverse => Inverse(this);
         public static Matrix4x4 Inverse(Matrix4x4 m)
         {
@@ -189,7 +172,6 @@ namespace UnityEngine
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
             => new Matrix4x4(q * new Vector3(s.x, 0, 0), q * new Vector3(0, s.y, 0), q * new Vector3(0, 0, s.z), new Vector4(pos.x, pos.y, pos.z, 1));
         public static Matrix4x4 Translate(Vector3 v) { var m = identity; m.m03 = v.x; m.m13 = v.y; m.m23 = v.z; return m; }
-        public static Matrix4x4 Rotate(Quaternion q) => TRS(Vector3.zero, q, Vector3.one);
         public static Matrix4x4 Scale(Vector3 v) => new Matrix4x4 { m00 = v.x, m11 = v.y, m22 = v.z, m33 = 1 };
         public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
         {

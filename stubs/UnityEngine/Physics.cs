@@ -34,18 +34,7 @@ namespace UnityEngine
         public override Bounds bounds => Box(transform, center, size);
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        public override Bounds bounds => Sphere(transform, center, radius);
-    }
 
-    public class MeshCollider : Collider
-    {
-        public Mesh sharedMesh;
-        public override Bounds bounds => sharedMesh == null ? base.bounds : Box(transform, sharedMesh.bounds.center, sharedMesh.bounds.size);
-    }
 
     public partial class WheelCollider : Collider
     {
@@ -99,7 +88,7 @@ namespace UnityEngine
     public static partial class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        static HashSet<(Collider, Collider)> s_touching = new HashSet<(Collider, Collider)>();
+        internal static HashSet<(Collider, Collider)> s_touching = new HashSet<(Collider, Collider)>();
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {

@@ -70,8 +70,6 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => _values[name] = value;
         public Color GetColor(string name) => Get<Color>(name);
         public void SetVector(string name, Vector4 value) => _values[name] = value;
-        public void SetTexture(string name, Texture value) => _values[name] = value;
-        public Texture GetTexture(string name) => Get<Texture>(name);
         public void SetTextureOffset(string name, Vector2 value) => _values[name + "_Offset"] = value;
         public Vector2 GetTextureOffset(string name) => Get<Vector2>(name + "_Offset");
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
@@ -83,7 +81,7 @@ namespace UnityEngine
 
     public sealed class Shader : Object
     {
-        static readonly Dictionary<string, float> s_floats = new Dictionary<string, float>();
+        internal static readonly Dictionary<string, float> s_floats = new Dictionary<string, float>();
         public static Shader Find(string name) => new Shader { name = name };
         public static void SetGlobalFloat(string name, float value) => s_floats[name] = value;
         public static float GetGlobalFloat(string name) => s_floats.TryGetValue(name, out var v) ? v : 0f;
