@@ -36,22 +36,10 @@ public class ARExperienceController : SingletonBehaviour<ARExperienceController>
 
     private void SetInteraction(bool enable)
     {
-        var touchKit = SingletonBehaviour<TouchKitSetup>.Instance;
-        if (touchKit != null)
-        {
-            touchKit.EnableTap(enable);
-            touchKit.EnableSwipe(enable);
-        }
-        var touchScale = SingletonBehaviour<TouchScale>.Instance;
-        if (touchScale != null)
-        {
-            touchScale.enabled = enable;
-        }
-        var carModes = SingletonBehaviour<CarModeController>.Instance;
-        if (carModes != null)
-        {
-            carModes.Interactable = enable;
-        }
+        SingletonBehaviour<TouchKitSetup>.Instance.EnableTap(enable);
+        SingletonBehaviour<TouchKitSetup>.Instance.EnableSwipe(enable);
+        SingletonBehaviour<TouchScale>.Instance.enabled = enable;
+        SingletonBehaviour<CarModeController>.Instance.Interactable = enable;
     }
 
     // Follows the intro screens: scan until a plane is found, place until the car is set down, then resize.

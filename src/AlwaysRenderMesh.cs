@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class AlwaysRenderMesh : MonoBehaviour
 {
-    [SerializeField] private float _boundsSize = 10000f;
+    private const float BoundsSize = 10000f;
 
     // Bounds this large never leave the view frustum, so the mesh is never culled.
     public void FixRenderBug()
@@ -10,7 +10,7 @@ public class AlwaysRenderMesh : MonoBehaviour
         var filter = GetComponent<MeshFilter>();
         if (filter != null && filter.mesh != null)
         {
-            filter.mesh.bounds = new Bounds(Vector3.zero, Vector3.one * _boundsSize);
+            filter.mesh.bounds = new Bounds(Vector3.zero, Vector3.one * BoundsSize);
         }
     }
 }

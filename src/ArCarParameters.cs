@@ -15,7 +15,7 @@ namespace QuickType
 
         public string ToJson()
         {
-            return JsonConvert.SerializeObject(this, Formatting.Indented);
+            return JsonConvert.SerializeObject(this);
         }
     }
 

@@ -1,3 +1,4 @@
+using System.IO;
 using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
@@ -8,7 +9,7 @@ public class CarConfigTests : World
     [Fact]
     public void J21_downloaded_config_sets_pose_and_tires_the_panel_moves_wheels_and_uploads_round_trip()
     {
-        Server.Start();
+        string config = Path.Combine(Server.Content, "carconfig.json"), original = File.ReadAllText(config);
         JsonIO io = null;
         CarPoseSetup car = null;
         TireConfigurator tires = null;
@@ -66,6 +67,7 @@ public class CarConfigTests : World
         io._currentACP = null;
         io.DownloadJSON();
         Until(io.HasFinishedDownloading);
+        File.WriteAllText(config, original);
         Assert.Equal("3", io._currentACP.Scale);
         Assert.Equal("2", io._currentACP.Tire.Camber.Front);
         Assert.Equal("0.02", io._currentACP.Tire.Distance.Front);

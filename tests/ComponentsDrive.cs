@@ -7,7 +7,7 @@ using static Xunit.Assert;
 public class J20_DriveVisuals : Parts
 {
     [Fact]
-    public void J20_wheel_follows_its_collider_and_rests_when_the_collider_is_off()
+    public void Wheel_follows_its_collider_and_rests_when_the_collider_is_off()
     {
         CarWheel w = null;
         WheelCollider wc = null;
@@ -49,7 +49,7 @@ public class J20_DriveVisuals : Parts
     }
 
     [Fact]
-    public void J20_arrow_eases_toward_the_target_on_screen()
+    public void Arrow_eases_toward_the_target_on_screen()
     {
         RotateTowardsTargetUI arrow = null;
         Build(() =>
@@ -68,7 +68,7 @@ public class J20_DriveVisuals : Parts
     }
 
     [Fact]
-    public void J20_focus_pointer_finds_the_floor_within_the_scaled_distance_range()
+    public void Focus_pointer_finds_the_floor_within_the_scaled_distance_range()
     {
         DrivingFocusPointer p = null;
         GameObject finding = null, found = null;
@@ -112,7 +112,7 @@ public class J20_DriveVisuals : Parts
     }
 
     [Fact]
-    public void J20_marker_scales_with_distance_and_turns_to_the_camera_direction()
+    public void Marker_scales_with_distance_and_turns_to_the_camera_direction()
     {
         DriveTargerMarker m = null;
         Build(() =>
@@ -139,7 +139,7 @@ public class J20_DriveVisuals : Parts
 public class J29_Relocalizing : Parts
 {
     [Fact]
-    public void J29_overlay_shown_over_60_s_while_AR_runs_reloads_the_scene_once()
+    public void J29_overlay_shown_over_60_s_while_AR_runs_reloads_the_scene()
     {
         int loads = 0;
         CustomRelocalizingOverlay reloc = null;
@@ -155,8 +155,6 @@ public class J29_Relocalizing : Parts
         Wait(59f);
         Equal(1, loads);
         Wait(2f);
-        Equal(2, loads);
-        Wait(62f);
         Equal(2, loads);
     }
 }

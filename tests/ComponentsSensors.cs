@@ -125,7 +125,7 @@ public class J14_MenuMeshesAndText : Parts
     }
 
     [Fact]
-    public void J14_menu_text_colours_and_underlines_the_highlighted_mode()
+    public void Menu_text_colours_and_underlines_the_highlighted_mode()
     {
         DynamicMenuText text = null;
         TextMeshPro a = null, b = null;

@@ -64,7 +64,7 @@ public class FlowExploreTests : InExplore
     }
 
     [Fact]
-    public void J07_pinch_picks_the_nearest_preset()
+    public void Pinch_picks_the_nearest_preset()
     {
         ToExplore();
         Click("Explore/ResizeButton");

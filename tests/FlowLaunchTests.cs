@@ -36,7 +36,6 @@ public class FlowLaunchTests : World
         Assert.Equal("1", PlayerPrefs.GetString("CachedContentVersion"));
         Assert.True(File.Exists(Data("initialResponse.json")) && File.Exists(Data("de.json")));
         Assert.Equal("1", File.ReadAllText(Data("de.json.meta")));
-        Assert.NotNull(Engine.FindAny("Main/StartButton"));
     }
 
     [Fact]

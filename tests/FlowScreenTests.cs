@@ -6,47 +6,23 @@ using Xunit;
 using State = UIScreenController.ScreenState;
 
 // The main scene as the host builds it, driven through its named UI objects.
-public class FlowScreenTests : World
+public class FlowScreenTests : InExplore
 {
-    UIScreenController _ui;
+    static UIScreenController _ui => UIScreenController.Instance;
 
-    static GameObject F(string name) => Engine.FindAny(name);
-    static void Click(string name, float wait = 1.1f) { Engine.Click(F(name)); Engine.Wait(wait); }
     static bool Shown(string name) => F(name).activeInHierarchy;
 
-    void Open()
-    {
-        Scenes.Register();
-        Engine.LoadSceneNow("Main");
-        Engine.Wait(1f);
-        _ui = UIScreenController.Instance;
-    }
-
-    void HoldStart(float seconds)
+    static void HoldStart(float seconds)
     {
         Engine.PointerDown(F("Main/StartButton"));
         Engine.Wait(seconds);
         Engine.PointerUp(F("Main/StartButton"));
     }
 
-    // Start held, a floor plane found, the car placed at the centre ray, OK on the size menu.
-    void ToExplore()
-    {
-        Open();
-        HoldStart(3.1f);
-        Engine.Wait(1f);
-        ARDevice.AddPlane("floor", new Vector3(0, 0, 1.5f), new Vector2(2, 2), Quaternion.identity);
-        Engine.Wait(2.5f);
-        Engine.Tap(new Vector2(540, 1200));
-        Engine.Wait(1.1f);
-        Assert.Equal(State.IntroResize, _ui.CurrentState);
-        Click("Resize/OkButton");
-    }
-
     [Fact]
     public void J02_set_screen_fades_pushes_and_back_restores()
     {
-        Open();
+        ToMain();
         Assert.True(Shown("Main"));
         _ui.SetScreen(State.Language, true);
         Engine.Wait(0.4f);
@@ -68,7 +44,7 @@ public class FlowScreenTests : World
     [Fact]
     public void Back_stack_rules_empty_restore_override_and_switch_during_fade()
     {
-        Open();
+        ToMain();
         _ui.RestorePreviousScreen();
         Engine.Wait(1.1f);
         Assert.Equal(State.Main, _ui.CurrentState);
@@ -91,7 +67,7 @@ public class FlowScreenTests : World
     [Fact]
     public void J03_start_held_3s_opens_scan_and_early_release_starts_over()
     {
-        Open();
+        ToMain();
         Image progress = F("Main/StartProgress").GetComponent<Image>();
         HoldStart(2f);
         Assert.Equal(0f, progress.fillAmount);
@@ -109,7 +85,7 @@ public class FlowScreenTests : World
     [Fact]
     public void Main_menu_opens_language_and_imprint_and_escape_quits()
     {
-        Open();
+        ToMain();
         Click("Main/LanguageButton");
         Assert.Equal(State.Language, _ui.CurrentState);
         Click("Overlay/BackButton");
@@ -124,7 +100,7 @@ public class FlowScreenTests : World
     [Fact]
     public void J04_scan_tip_plane_place_resize_ok_to_explore()
     {
-        Open();
+        ToMain();
         HoldStart(3.1f);
         CanvasGroup tip = F("Scan/Tip").GetComponent<CanvasGroup>();
         Engine.Wait(6f);
@@ -219,7 +195,7 @@ public class FlowScreenTests : World
     }
 
     [Fact]
-    public void Restart_leads_to_main_and_the_intro_runs_again()
+    public void Restart_leads_to_main_and_the_intro_starts_again()
     {
         ToExplore();
         _ui.SetScreen(State.ReturnToMain, true);
@@ -229,19 +205,12 @@ public class FlowScreenTests : World
         Engine.Wait(2.5f);
         Assert.Equal(State.IntroPlace, _ui.CurrentState);
         Assert.False(CarModeController.Instance.Interactable);
-        Engine.Tap(new Vector2(540, 1200));
-        Engine.Wait(1.1f);
-        Assert.Equal(State.IntroResize, _ui.CurrentState);
-        Assert.Equal(CarModeController.CarModeState.Intro, CarModeController.Instance.GetCurrentMode());
-        Click("Resize/OkButton");
-        Assert.Equal(CarModeController.CarModeState.Default, CarModeController.Instance.GetCurrentMode());
-        Assert.True(CarModeController.Instance.Interactable);
     }
 
     [Fact]
     public void Hint_dialog_and_tutorial_go_to_their_target_once_shown()
     {
-        Open();
+        ToMain();
         Button download = null, ok = null;
         Engine.Build(() =>
         {

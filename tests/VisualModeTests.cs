@@ -67,7 +67,6 @@ public class VisualModeTests : World
         Assert.True(_anim.GetBool("Door"));
         Assert.Equal(0.7f, _anim.GetFloat("Open"));
 
-        mode.ResetState();
         mode.ExitState();
         Assert.False(_shown.activeSelf);
     }

@@ -62,7 +62,11 @@ public static class Server
         probe.Stop();
         string dll = Path.Combine(repo, "stubs/ContentServer/bin/Debug/net10.0/ContentServer.dll");
         Process server = Process.Start(new ProcessStartInfo("dotnet", $"exec \"{dll}\" {port} \"{s_content}\"") { RedirectStandardOutput = true });
-        AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
+        AppDomain.CurrentDomain.ProcessExit += (s, e) =>
+        {
+            server.Kill();
+            Directory.Delete(s_content, true);
+        };
         server.StandardOutput.ReadLine();
         _ = server.StandardOutput.ReadToEndAsync();
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);

@@ -5,9 +5,6 @@ namespace UnityARInterface
 {
     public class BELVIRIA_ARPlaneVisualizer : ARBase
     {
-        [SerializeField] private GameObject _planePrefab;
-        [SerializeField] private float _planeThickness = 0.01f;
-
         public int planeLayer;
 
         private readonly Dictionary<string, GameObject> _planes = new Dictionary<string, GameObject>();
@@ -40,38 +37,19 @@ namespace UnityARInterface
 
         private void PlaneAddedHandler(BoundedPlane plane)
         {
-            if (_planes.ContainsKey(plane.id))
-            {
-                PlaneUpdatedHandler(plane);
-                return;
-            }
-
             Transform root = GetRoot();
             if (root == null)
             {
                 root = transform;
             }
-            GameObject go = _planePrefab != null ? Instantiate(_planePrefab, root) : new GameObject();
+            GameObject go = new GameObject("ARPlane " + plane.id);
             go.transform.SetParent(root, false);
-            go.name = "ARPlane " + plane.id;
             go.layer = planeLayer;
-
-            var box = go.GetComponent<BoxCollider>();
-            if (box == null)
-            {
-                box = go.AddComponent<BoxCollider>();
-            }
-            box.center = Vector3.zero;
-            box.size = new Vector3(1f, _planeThickness, 1f);
-            var planeId = go.GetComponent<PlaneID>();
-            if (planeId == null)
-            {
-                planeId = go.AddComponent<PlaneID>();
-            }
-            planeId.value = plane.id;
+            go.AddComponent<MeshRenderer>().enabled = _arePlanesVisible;
+            go.AddComponent<BoxCollider>().size = new Vector3(1f, 0.01f, 1f);
+            go.AddComponent<PlaneID>().value = plane.id;
 
             _planes.Add(plane.id, go);
-            SetRenderersVisible(go, _arePlanesVisible);
             PlaneUpdatedHandler(plane);
         }
 
@@ -126,15 +104,7 @@ namespace UnityARInterface
             _arePlanesVisible = visible;
             foreach (var go in _planes.Values)
             {
-                SetRenderersVisible(go, visible);
-            }
-        }
-
-        private static void SetRenderersVisible(GameObject go, bool visible)
-        {
-            foreach (var r in go.GetComponentsInChildren<Renderer>())
-            {
-                r.enabled = visible;
+                go.GetComponent<MeshRenderer>().enabled = visible;
             }
         }
     }

@@ -1,4 +1,3 @@
-// State machines whose states are a component's <State>_Enter, <State>_Update and <State>_Exit methods.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,6 +12,9 @@ namespace WelsaLor.StatesKit
         Overwrite
     }
 
+    /// <summary>
+    /// A state machine whose states are a component's <State>_Enter, <State>_Update and <State>_Exit methods.
+    /// </summary>
     public class StateMachine
     {
         private const BindingFlags Lookup = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -29,8 +31,6 @@ namespace WelsaLor.StatesKit
         public event Action<string> Changed;
 
         public string State { get; private set; }
-        public bool IsInTransition { get { return _busy; } }
-
         internal StateMachine(MonoBehaviour component)
         {
             _component = component;
@@ -227,11 +227,6 @@ namespace WelsaLor.StatesKit
         public void ChangeState(T state)
         {
             _machine.ChangeState(state.ToString(), StateTransition.Safe);
-        }
-
-        public void ChangeState(T state, StateTransition transition)
-        {
-            _machine.ChangeState(state.ToString(), transition);
         }
     }
 
