@@ -354,7 +354,7 @@ namespace UnityEngine
         {
             if (f.IsStatic || f.IsLiteral || f.IsInitOnly && f.DeclaringType.Assembly != s_engine) return false;
             if (f.DeclaringType.Assembly == s_engine) return true;
-            return f.IsPublic && !f.IsNotSerialized || f.IsDefined(typeof(SerializeField), false);
+            return f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsDefined(typeof(SerializeField), false);
         }
 
         // As Unity's serializer does, serialized strings, arrays, lists and [Serializable] classes of the project's
@@ -369,7 +369,7 @@ namespace UnityEngine
                     if (ft == typeof(string)) f.SetValue(obj, "");
                     else if (ft.IsArray) f.SetValue(obj, Array.CreateInstance(ft.GetElementType(), 0));
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(obj, Activator.CreateInstance(ft));
-                    else if (ft.IsClass && !ft.IsAbstract && !ft.IsGenericType && (ft.IsSerializable || ft.Assembly == s_engine) && depth < 7 && ft.GetConstructor(Type.EmptyTypes) != null)
+                    else if (ft.IsClass && !ft.IsAbstract && !ft.IsGenericType && (ft.IsDefined(typeof(SerializableAttribute), false) || ft.Assembly == s_engine) && depth < 7 && ft.GetConstructor(Type.EmptyTypes) != null)
                         f.SetValue(obj, InitSerialized(Activator.CreateInstance(ft), depth + 1));
                 }
             return obj;
@@ -404,7 +404,7 @@ namespace UnityEngine
                     foreach (object item in list) copy.Add(CopyValue(item, element, map, depth + 1));
                 return copy;
             }
-            if (type.Assembly != s_engine && !type.IsSerializable || type.IsGenericType && type.Assembly != s_engine) return null;
+            if (type.Assembly != s_engine && !type.IsDefined(typeof(SerializableAttribute), false) || type.IsGenericType && type.Assembly != s_engine) return null;
             if (map.TryGetValue(value, out object done)) return done;
             object clone = RuntimeHelpers.GetUninitializedObject(type);
             if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
