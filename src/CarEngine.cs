@@ -14,8 +14,6 @@ public class CarEngine : MonoBehaviour
     [SerializeField] private float _acceleration = 1.5f;
     [SerializeField] private float _brakeDeceleration = 6f;
     [SerializeField] private float _drag = 0.5f;
-    [SerializeField] private float _maxMotorTorque = 200f;
-    [SerializeField] private float _maxBrakeTorque = 1000f;
     [SerializeField] private AudioSource _mainAudioSource;
 
     private bool _isAccelerating;
@@ -66,23 +64,6 @@ public class CarEngine : MonoBehaviour
             currentSpeed = Mathf.MoveTowards(currentSpeed, 0f, _drag * dt);
         }
 
-        float motor = driving ? direction * _maxMotorTorque : 0f;
-        float brake = _isBraking ? _maxBrakeTorque : 0f;
-        foreach (var wheel in new[] { wheelFL, wheelFR, wheelRL, wheelRR })
-        {
-            if (wheel != null)
-            {
-                wheel.motorTorque = wheel == wheelRL || wheel == wheelRR ? motor : 0f;
-                wheel.brakeTorque = brake;
-            }
-        }
-
         transform.position += transform.forward * (currentSpeed * dt);
-
-        if (_mainAudioSource != null)
-        {
-            _mainAudioSource.volume = 0.3f + 0.7f * NormalizedSpeed;
-            _mainAudioSource.pitch = 1f + NormalizedSpeed;
-        }
     }
 }

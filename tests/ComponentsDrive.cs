@@ -149,9 +149,11 @@ public class J29_Relocalizing : Parts
             Add<ARExperienceController>("AR Experience");
             reloc = Add<CustomRelocalizingOverlay>("Relocalizing");
             reloc.m_relocalizationOverlay = Go("Overlay");
+            reloc.m_relocalizationOverlay.SetActive(false);
+            reloc.m_relocalizationOverlay.AddComponent<OnEnableDisableEvent>()._onEnable.AddListener(reloc.StartTimer);
         });
         LoadSceneNow("Main");
-        reloc.StartTimer();
+        reloc.m_relocalizationOverlay.SetActive(true);
         Wait(59f);
         Equal(1, loads);
         Wait(2f);

@@ -41,6 +41,7 @@ public class FlowDriveTests : InExplore
         Assert.Equal(1f, C<CanvasGroup>("Drive/HintDirection").alpha, 2);
         Click("Drive/DirectionToggle", 0.1f);
         Hold("Drive/BrakeButton", 1f);
+        Assert.Equal(0f, Car.currentSpeed);
         Hold("Drive/AccelerateButton", 1f);
         Assert.True(Car.currentSpeed < -0.3f, "speed " + Car.currentSpeed);
         Click("Overlay/ExploreButton");
@@ -59,12 +60,11 @@ public class FlowDriveTests : InExplore
         Engine.PointerDown(F("Drive/BrakeButton"));
         Engine.Wait(0.6f);
         Assert.Equal(0f, Car.currentSpeed);
-        Assert.Equal(1000f, Car.wheelRL.brakeTorque);
         Assert.True(C<Image>("Drive/BrakeProgress").enabled);
         Engine.PointerUp(F("Drive/BrakeButton"));
-        Engine.Frame();
-        Assert.Equal(0f, Car.wheelRL.brakeTorque);
-        Assert.Equal(0f, Car.wheelRL.motorTorque);
+        Engine.Wait(0.5f);
+        Assert.False(C<Image>("Drive/BrakeProgress").enabled);
+        Assert.Equal(0f, Car.currentSpeed);
         Engine.Press(KeyCode.Escape);
         Engine.Wait(1.5f);
         Assert.Equal(State.Explore, UIScreenController.Instance.CurrentState);

@@ -71,14 +71,7 @@ namespace UnityARInterface
 
     public class ARAnchor : MonoBehaviour
     {
-        public Vector3 devicePosition { get; private set; }
-
-        void Start() { UpdateAnchor(); }
-
-        public void UpdateAnchor()
-        {
-            ARController c = FindObjectOfType<ARController>();
-            devicePosition = c != null ? c.transform.InverseTransformPoint(transform.position) : transform.position;
-        }
+        // The device keeps no anchor pose here: nothing reads one.
+        public void UpdateAnchor() { }
     }
 }

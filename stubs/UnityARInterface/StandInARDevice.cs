@@ -10,7 +10,6 @@ namespace StandIn
         static ARInterface Device { get { return ARInterface.GetInterface(); } }
 
         public static bool PlaneDetection { get { return Device._planeDetection; } }
-        public static IReadOnlyCollection<BoundedPlane> Planes { get { return Device._planes.Values; } }
 
         public static bool AddPlane(string id, Vector3 center, Vector2 extents, Quaternion rotation)
         {

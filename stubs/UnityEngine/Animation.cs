@@ -112,7 +112,7 @@ namespace UnityEngine
 
     public partial class AudioSource : Behaviour
     {
-        public float volume = 1f, pitch = 1f;
+        public float volume = 1f;
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;

@@ -70,7 +70,6 @@ namespace UnityEngine.EventSystems
             return a.Count.CompareTo(b.Count);
         }
 
-        public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }
         public bool IsPointerOverGameObject(int pointerId)
         {
             Vector2? at = pointerId < 0 ? (Vector2)Input.mousePosition : null;

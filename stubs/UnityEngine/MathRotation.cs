@@ -82,7 +82,6 @@ namespace UnityEngine
             float m = MathF.Sqrt(Dot(q, q));
             return m < Mathf.Epsilon ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
-        public Quaternion normalized => Normalize(this);
 
         public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
         {
@@ -167,7 +166,6 @@ namespace UnityEngine
             var n = Unsafe.As<Matrix4x4, System.Numerics.Matrix4x4>(ref m);
             return System.Numerics.Matrix4x4.Invert(n, out n) ? Unsafe.As<System.Numerics.Matrix4x4, Matrix4x4>(ref n) : zero;
         }
-        public Quaternion rotation => Quaternion.LookRotation(GetColumn(2), GetColumn(1));
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
             => new Matrix4x4(q * new Vector3(s.x, 0, 0), q * new Vector3(0, s.y, 0), q * new Vector3(0, 0, s.z), new Vector4(pos.x, pos.y, pos.z, 1));
@@ -184,8 +182,6 @@ namespace UnityEngine
             m03 = -(right + left) / (right - left), m13 = -(top + bottom) / (top - bottom), m23 = -(zFar + zNear) / (zFar - zNear), m33 = 1
         };
 
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) => a.Equals(b);
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !a.Equals(b);
         public override bool Equals(object o)
         {
             if (o is not Matrix4x4 m) return false;

@@ -39,7 +39,7 @@ namespace UnityEngine
     public partial class WheelCollider : Collider
     {
         public Vector3 center;
-        public float radius = 0.5f, motorTorque, brakeTorque;
+        public float radius = 0.5f;
         float _spin;
         Vector3 _last;
         bool _seen;
@@ -71,8 +71,7 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point, normal;
-        public float distance;
+        public Vector3 point;
         public Collider collider;
         public Transform transform
         {
@@ -96,19 +95,18 @@ namespace UnityEngine
             bool found = false;
             foreach (var c in Object.FindObjectsOfType<Collider>())
             {
-                if (!c.Live || (layerMask & 1 << c.gameObject.layer) == 0 || !Hit(ray, c.bounds, out float t, out var n) || t > maxDistance) continue;
+                if (!c.Live || (layerMask & 1 << c.gameObject.layer) == 0 || !Hit(ray, c.bounds, out float t) || t > maxDistance) continue;
                 maxDistance = t;
                 found = true;
-                hitInfo = new RaycastHit { point = ray.GetPoint(t), normal = n, distance = t, collider = c };
+                hitInfo = new RaycastHit { point = ray.GetPoint(t), collider = c };
             }
             return found;
         }
 
         // Slab test; a ray that starts inside the box does not hit it.
-        static bool Hit(Ray ray, Bounds b, out float t, out Vector3 normal)
+        static bool Hit(Ray ray, Bounds b, out float t)
         {
             float t0 = float.NegativeInfinity, t1 = float.PositiveInfinity;
-            normal = Vector3.zero;
             for (int i = 0; i < 3; i++)
             {
                 float o = ray.origin[i], d = ray.direction[i], lo = b.min[i], hi = b.max[i];
@@ -118,7 +116,7 @@ namespace UnityEngine
                     continue;
                 }
                 float a = ((d > 0 ? lo : hi) - o) / d, c = ((d > 0 ? hi : lo) - o) / d;
-                if (a > t0) { t0 = a; normal = Vector3.zero; normal[i] = d > 0 ? -1 : 1; }
+                t0 = Mathf.Max(t0, a);
                 t1 = Mathf.Min(t1, c);
             }
             t = t0;

@@ -8,11 +8,8 @@ namespace UnityEngine
     {
         internal Vector2 m_AnchorMin = new Vector2(.5f, .5f), m_AnchorMax = new Vector2(.5f, .5f), m_SizeDelta = new Vector2(100, 100), m_Pivot = new Vector2(.5f, .5f);
 
-        public RectTransform() { }
-
         public Vector2 anchorMin { get { return m_AnchorMin; } set { Set(value, m_AnchorMax, m_SizeDelta, m_Pivot, anchoredPosition); } }
         public Vector2 anchorMax { get { return m_AnchorMax; } set { Set(m_AnchorMin, value, m_SizeDelta, m_Pivot, anchoredPosition); } }
-        public Vector2 pivot { get { return m_Pivot; } set { Set(m_AnchorMin, m_AnchorMax, m_SizeDelta, value, anchoredPosition); } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { Set(m_AnchorMin, m_AnchorMax, value, m_Pivot, anchoredPosition); } }
 
         // Changes the layout; descendants keep their anchored positions, as their local positions follow the rects.

@@ -32,15 +32,6 @@ namespace UnityEngine
             _materials = (Material[])_materials.Clone();
             return _materials[i] = m;
         }
-
-        public Bounds bounds
-        {
-            get
-            {
-                var mesh = GetComponent<MeshFilter>()?.sharedMesh;
-                return mesh == null ? new Bounds(transform.position, Vector3.zero) : Collider.Box(transform, mesh.bounds.center, mesh.bounds.size);
-            }
-        }
     }
 
     public class MeshRenderer : Renderer { }
@@ -89,13 +80,12 @@ namespace UnityEngine
 
     public sealed partial class Mesh : Object
     {
-        Vector3[] _vertices = { }, _normals = { };
+        Vector3[] _vertices = { };
         Vector2[] _uv = { };
         int[] _triangles = { };
 
         static T[] Copy<T>(T[] a) => (T[])a.Clone();
         public Vector3[] vertices { get => Copy(_vertices); set => _vertices = Copy(value); }
-        public Vector3[] normals { get => Copy(_normals); set => _normals = Copy(value); }
         public Vector2[] uv { get => Copy(_uv); set => _uv = Copy(value); }
         public int[] triangles { get => Copy(_triangles); set { _triangles = Copy(value); RecalculateBounds(); } }
         public Bounds bounds { get; set; }
@@ -111,20 +101,10 @@ namespace UnityEngine
             bounds = b;
         }
 
-        public void RecalculateNormals()
-        {
-            var n = new Vector3[_vertices.Length];
-            for (int i = 0; i + 2 < _triangles.Length; i += 3)
-            {
-                int a = _triangles[i], b = _triangles[i + 1], c = _triangles[i + 2];
-                var f = Vector3.Cross(_vertices[b] - _vertices[a], _vertices[c] - _vertices[a]).normalized;
-                n[a] += f; n[b] += f; n[c] += f;
-            }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            _normals = n;
-        }
+        // Normals are not kept: nothing renders or reads them.
+        public void RecalculateNormals() { }
 
-        internal Mesh Duplicate() => new Mesh { name = name, _vertices = _vertices, _normals = _normals, _uv = _uv, _triangles = _triangles, bounds = bounds };
+        internal Mesh Duplicate() => new Mesh { name = name, _vertices = _vertices, _uv = _uv, _triangles = _triangles, bounds = bounds };
     }
 
     public partial class MeshFilter : Component
@@ -143,7 +123,7 @@ namespace UnityEngine
         }
     }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24 = 3 }
 
     public class Texture : Object
     {

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 namespace TMPro
 {
     [Flags]
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4 }
+    public enum FontStyles { Bold = 1, Underline = 4 }
 
     public abstract class TMP_Text : MaskableGraphic
     {

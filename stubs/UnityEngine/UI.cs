@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { Normal, Bold }
 }
 
 namespace UnityEngine.UI

@@ -30,7 +30,7 @@ namespace UnityEngine
         {
             get
             {
-                if (_bundle == null && _done && _error == null) _bundle = new AssetBundle { name = Path.GetFileName(url.Split('?')[0]), _bytes = _bytes };
+                if (_bundle == null && _done && _error == null) _bundle = new AssetBundle { name = Path.GetFileName(url.Split('?')[0]) };
                 return _bundle;
             }
         }
@@ -102,10 +102,7 @@ namespace UnityEngine
         public static bool ready { get { return true; } }
     }
 
-    public class AssetBundle : Object
-    {
-        internal byte[] _bytes;
-    }
+    public class AssetBundle : Object { }
 
     public class AndroidJavaObject : IDisposable
     {

@@ -28,10 +28,8 @@ namespace VoxelBusters.NativePlugins
             StandIn.NativeUI._dialogs.Add(new StandIn.NativeUI.Dialog(_title, _message, _buttons, _onCompletion));
         }
 
-        public void SetPopoverPointAtLastTouchPosition()
-        {
-            StandIn.NativeUI.PopoverPoint = Input.mousePosition;
-        }
+        // The popover point only places the share sheet on a tablet; nothing shows it here.
+        public void SetPopoverPointAtLastTouchPosition() { }
     }
 
     public class ShareSheet
@@ -77,7 +75,6 @@ namespace StandIn
 
         public static IReadOnlyList<Dialog> Dialogs { get { return _dialogs; } }
         public static ShareSheet Share { get; internal set; }
-        public static Vector3 PopoverPoint { get; internal set; }
 
         public static bool Press(string label)
         {
