@@ -76,6 +76,7 @@ static string Run(string[] a, string rest)
                 return "error: plane detection is off";
             Frames(0);
             break;
+        case "light": ARDevice.SetLightEstimate(F(1), F(2)); Frames(0); break;
         case "image": Engine.SetCameraImage(new Color(F(1), F(2), F(3))); Frames(0); break;
         case "set":
             // Types into an input field (then ends the edit) or picks a dropdown option by its text.

@@ -40,7 +40,7 @@ public class J22_SettingsAndRenderSetup : Parts, System.IDisposable
 
         Settings("{\"multiCams\":1}");
         SetupJsonSettings s = SetupJsonSettings.Settings;
-        Equal((1, 1080), (s.multiCams, s.renderTextureHeight));
+        Equal((1, 1080, 1.5f), (s.multiCams, s.renderTextureHeight, s.bloom.threshold));
         File.WriteAllText(File_, "{\"multiCams\":0}");
         Same(s, SetupJsonSettings.Settings);
     }
@@ -223,10 +223,10 @@ public class J23_LightEstimate : Parts
     [Fact]
     public void J23_tint_colour_goes_to_the_image_effect_material()
     {
-        GlobalLightEstimationTintColor tint = Add<GlobalLightEstimationTintColor>("Camera");
+        GlobalLightEstimationTintColor tint = Add<Camera>("Camera").gameObject.AddComponent<GlobalLightEstimationTintColor>();
         tint._material = Mat(Color.white);
         tint._tintColor = Color.cyan;
-        typeof(GlobalLightEstimationTintColor).GetMethod("OnRenderImage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tint, new object[] { null, null });
+        Frame();
         Equal(Color.cyan, tint._material.GetColor("_TintColor"));
     }
 }
@@ -325,7 +325,6 @@ public class J24_CameraHelpers : Parts
         });
         Frame();
         Bounds behind = new Bounds(new Vector3(0, 0, -100), Vector3.one);
-        cam.SendMessage("OnPreCull");
         True(GeometryUtility.TestPlanesAABB(GeometryUtility.CalculateFrustumPlanes(cam.cullingMatrix), behind));
         off.enabled = false;
         False(GeometryUtility.TestPlanesAABB(GeometryUtility.CalculateFrustumPlanes(cam.cullingMatrix), behind));

@@ -90,10 +90,14 @@ namespace UnityEngine
         {
             if (!(c is MonoBehaviour mb) || c._destroyed) return;
             MethodInfo m = Method(c.GetType(), message, arg == null ? 0 : 1) ?? (arg != null ? Method(c.GetType(), message, 0) : null);
-            if (m == null) return;
+            if (m != null) Call(mb, m, m.GetParameters().Length == 0 ? null : new[] { arg });
+        }
+
+        static void Call(MonoBehaviour mb, MethodInfo m, object[] args)
+        {
             try
             {
-                object result = m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg });
+                object result = m.Invoke(mb, args);
                 if (result is IEnumerator routine) mb.StartCoroutine(routine);
             }
             catch (TargetInvocationException e)
@@ -269,6 +273,21 @@ namespace UnityEngine
                     if (c is MonoBehaviour mb && s_started.Contains(c) && !c._destroyed && mb.isActiveAndEnabled) Send(c, message);
         }
 
+        // Each enabled camera renders (drawing nothing): its started, enabled scripts get OnPreCull before and
+        // OnRenderImage(source, destination) after, the destination being the camera's target (null: the screen).
+        static void RenderCameras()
+        {
+            foreach (Camera cam in Object.FindObjectsOfType<Camera>())
+            {
+                if (!cam.isActiveAndEnabled) continue;
+                MonoBehaviour[] scripts = cam.GetComponents<MonoBehaviour>().Where(s_started.Contains).ToArray();
+                foreach (MonoBehaviour mb in scripts) if (mb.enabled) Send(mb, "OnPreCull");
+                RenderTexture source = new RenderTexture(cam.pixelWidth, cam.pixelHeight, 24);
+                foreach (MonoBehaviour mb in scripts)
+                    if (mb.enabled && !mb._destroyed && Method(mb.GetType(), "OnRenderImage", 2) is MethodInfo m) Call(mb, m, new object[] { source, cam.targetTexture });
+            }
+        }
+
         internal static void Frame()
         {
             FrameCount++;
@@ -284,6 +303,7 @@ namespace UnityEngine
             RunCoroutines(false);
             ForEachBehaviour("LateUpdate");
             Physics.Step();
+            RenderCameras();
             RunCoroutines(true);
             foreach (KeyValuePair<Object, float> pair in s_toDestroy.ToArray())
                 if (pair.Value <= Time.time) { s_toDestroy.Remove(pair); DestroyNow(pair.Key); }

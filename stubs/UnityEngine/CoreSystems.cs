@@ -167,6 +167,13 @@ namespace UnityEngine
                 property.Readable = property.Writable = true;
                 return property;
             }
+            // As the engine's serializer, a missing key leaves a nested serializable object created, not null.
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                JsonObjectContract contract = base.CreateObjectContract(objectType);
+                if (contract.DefaultCreator != null) contract.DefaultCreator = () => Runtime.InitSerialized(Activator.CreateInstance(objectType, true));
+                return contract;
+            }
         }
         static readonly JsonSerializerSettings s_settings = new JsonSerializerSettings { ContractResolver = new SerializedFields() };
 
