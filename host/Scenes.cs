@@ -78,7 +78,7 @@ public static class Scenes
         planes.planeLayer = PlaneLayer;
         var placer = placement.AddComponent<PlaceCarOnPlaneByCam>();
         placer._arPlaneVisualizer = planes;
-        GameObject drivePlane = Go("DrivePlane", null, false);
+        GameObject drivePlane = Go("DrivePlane", root.transform, false);
         drivePlane.layer = PlaneLayer;
         drivePlane.AddComponent<BoxCollider>().size = new Vector3(1000, 0.01f, 1000);
         W(Add<ARExperienceController>("ARExperience"), "_carPlacer", placer);
@@ -286,9 +286,12 @@ public static class Scenes
 
         var color = Scr<ColorPickerUIScreen>(c, "Color");
         t = color.transform;
+        // The side toggles are one group: a preset or the picker; the picker toggle can be switched off to confirm.
+        var colors = t.gameObject.AddComponent<ToggleGroup>();
+        colors.allowSwitchOff = true;
         var presets = new[] { ("Red", Color.red), ("White", Color.white), ("Black", Color.black), ("Blue", Color.blue) }
-            .Select(p => new ColorPickerUIScreen.ColorButtonSetup { button = Ctl<Toggle>(t, "Color/" + p.Item1), color = p.Item2 }).ToArray();
-        Toggle pickerToggle = Ctl<Toggle>(t, "Color/PickerToggle");
+            .Select(p => new ColorPickerUIScreen.ColorButtonSetup { button = W(Ctl<Toggle>(t, "Color/" + p.Item1), "m_Group", colors), color = p.Item2 }).ToArray();
+        Toggle pickerToggle = W(Ctl<Toggle>(t, "Color/PickerToggle"), "m_Group", colors);
         Image magnifier = G<Image>("Color/Magnifier", t, 540, 1500, 200, 200, true);
         W(color, "_colorButtons", presets, "_positionToPick", R("Color/PickPoint", t, 540, 1200, 10, 10), "_carColorPicker", picker,
             "_colorPickerButton", pickerToggle, "_colorPickerMagnifier", magnifier.gameObject, "_colorPickerMagnifierButton", magnifier.gameObject.AddComponent<Button>(),

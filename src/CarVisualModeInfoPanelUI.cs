@@ -119,6 +119,8 @@ public class CarVisualModeInfoPanelUI : MonoBehaviour
                     _forceTransition = false;
                     _currentInfoIndex = (_currentInfoIndex + 1) % _currentStateInfos.Length;
                     Hide(false);
+                    // Waits for the fade-out, whose end (or SetInfo) sets the next time.
+                    _remainingTimeCurrentInfo = float.MaxValue;
                 }
             }
         }

@@ -77,13 +77,13 @@ public class SpriteAnimator : MonoBehaviour
     {
         if (animationIndex < _animations.Count && animationIndex >= 0)
         {
-            _currentAnimation = animationIndex;
-
             if(_animations[animationIndex].fps <= 0)
             {
                 Debug.LogError("SpriteAnimation frame rate must be positive non-zero");
                 return;
             }
+
+            _currentAnimation = animationIndex;
 
             _frameTime = 1.0f / _animations[animationIndex].fps;
             IsPlaying = true;

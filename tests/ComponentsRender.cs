@@ -282,12 +282,17 @@ public class J26_AnimationHelpers : Parts
         anim.fps = 10;
         anim.loopType = SpriteAnimation.LoopType.PingPong;
         anim.spriteFrames = Enumerable.Range(0, 4).Select(i => new Sprite { name = i.ToString() }).ToArray();
+        // Its fps is not positive: playing it logs an error and leaves the running playback alone.
+        SpriteAnimation broken = ScriptableObject.CreateInstance<SpriteAnimation>();
+        broken.loopType = SpriteAnimation.LoopType.Loop;
+        broken.spriteFrames = "abcd".Select(c => new Sprite { name = c.ToString() }).ToArray();
         Image image = null;
+        SpriteAnimator s = null;
         Build(() =>
         {
-            SpriteAnimator s = (image = Add<Image>("Icon")).gameObject.AddComponent<SpriteAnimator>();
+            s = (image = Add<Image>("Icon")).gameObject.AddComponent<SpriteAnimator>();
             Set(s, "_playOnAwake", true);
-            ((List<SpriteAnimation>)Get(s, "_animations")).Add(anim);
+            ((List<SpriteAnimation>)Get(s, "_animations")).AddRange(new[] { anim, broken });
         });
         string seen = image.sprite.name;
         for (int i = 0; i < 30; i++)
@@ -296,6 +301,9 @@ public class J26_AnimationHelpers : Parts
             if (!seen.EndsWith(image.sprite.name)) seen += image.sprite.name;
         }
         StartsWith("01232101", seen);
+        s.Play(1);
+        Frames(5);
+        Contains(image.sprite.name, "0123");
     }
 
     [Fact]

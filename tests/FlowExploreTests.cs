@@ -167,16 +167,17 @@ public class FlowExploreTests : InExplore
         ToExplore();
         Click("Explore/MenuButton");
         CarVisualMode.StateInfo Info(string m) => new CarVisualMode.StateInfo { TitleKey = "Info_" + m + "_Title", DescriptionKey = "Info_" + m + "_Body" };
-        UIScreenController.Instance.SetExplorationInfo(new[] { Info("Interior"), Info("Aerodynamics") });
+        UIScreenController.Instance.SetExplorationInfo(new[] { Info("Interior"), Info("Aerodynamics"), Info("Charging") });
         Text title = C<Text>("Explore/InfoTitle");
         var seen = new System.Collections.Generic.List<string> { title.text };
-        for (int i = 0; i < 400; i++)
+        for (int i = 0; i < 600; i++)
         {
             Engine.Frame();
             if (title.text != seen[^1]) seen.Add(title.text);
         }
-        Assert.Equal(new[] { "", seen[1], "", seen[3], "", seen[1] }, seen.Take(6));
-        Assert.Equal(new[] { "Aerodynamics", "Interior" }, new[] { seen[1], seen[3] }.OrderBy(t => t));
+        // One step a cycle: the index moves on once per fade-out.
+        Assert.Equal(new[] { "", seen[1], "", seen[3], "", seen[5], "", seen[1] }, seen.Take(8));
+        Assert.Equal(new[] { "Aerodynamics", "Charging", "Interior" }, new[] { seen[1], seen[3], seen[5] });
     }
 
     static Material Paint => C<MeshRenderer>("Body").sharedMaterial;

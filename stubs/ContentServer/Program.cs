@@ -43,6 +43,7 @@ app.Run(async ctx =>
     else if (HttpMethods.IsGet(req.Method) && File.Exists(file))
     {
         ctx.Response.ContentType = file.EndsWith(".json") ? "application/json" : "application/octet-stream";
+        ctx.Response.ContentLength = new FileInfo(file).Length;
         await ctx.Response.SendFileAsync(file);
     }
     else
