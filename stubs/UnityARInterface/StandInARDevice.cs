@@ -1,5 +1,4 @@
 // Stand-in for the AR device (host side): the host and tests report planes, light and the camera pose here.
-using System.Collections.Generic;
 using UnityARInterface;
 using UnityEngine;
 
