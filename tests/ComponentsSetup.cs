@@ -213,8 +213,8 @@ public class J23_LightEstimate : Parts
     [Fact]
     public void J23_string_builder_appends_only_the_reported_light_values()
     {
+        ARDevice.SetLightEstimate(0.25f);
         ARDevice.SetLightEstimate(null, 5000);
-        Shader.SetGlobalFloat("_GlobalLightEstimation", 0.25f);
         System.Text.StringBuilder sb = new System.Text.StringBuilder();
         sb.AppendLightEstimate();
         Equal("light temperature: 5000\nlight estimate: 0.25\n", sb.ToString());

@@ -48,6 +48,8 @@ namespace StandIn
             {
                 e.capabilities |= ARInterface.LightEstimateCapabilities.AmbientIntensity;
                 e.ambientIntensity = ambientIntensity.Value;
+                // the platform's light estimation sets the global shader estimate from the intensity it reports
+                Shader.SetGlobalFloat("_GlobalLightEstimation", ambientIntensity.Value);
             }
             if (colorTemperature.HasValue)
             {
