@@ -9,9 +9,11 @@ public class ActivateByTouch : MonoBehaviour {
 	bool active;
 
 	void Update () {
-		// Runs on every frame the count matches, so the scale advances each frame.
+		// Runs once each time the count starts to match; active is set again once it stops matching.
 		if (Input.touchCount == _touchCount)
 		{
+			if (!active)
+				return;
 			foreach (var go in _gameObjects)
 			{
 				go.transform.localScale = _scales[index];

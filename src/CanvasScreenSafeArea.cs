@@ -23,8 +23,7 @@ public class CanvasScreenSafeArea : MonoBehaviour
 	private void Start()
 	{
 		CanvasScaler scaler = GetComponent<CanvasScaler>();
-        // The canvas then scales against the safe area's pixel size instead of the full screen.
-        // Notches or rounded corners shrink it.
-        scaler.referenceResolution = Screen.safeArea.size;
+        // The canvas scales from the design resolution.
+        scaler.referenceResolution = new Vector2(DEPEND_W, DEPEND_H);
     }
 }

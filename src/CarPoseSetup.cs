@@ -1,5 +1,6 @@
 using QuickType;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -30,14 +31,13 @@ public class CarPoseSetup : MonoBehaviour
         });
 
         Position p = m_configIO._currentACP.Pose.Position;
-        // float.Parse uses the current culture, so a comma-decimal locale can misread or reject
-        // dot-formatted strings.
-        gameObject.transform.position = new Vector3(float.Parse(p.X), float.Parse(p.Y), float.Parse(p.Z));
+        // The stored values use a dot for decimals, whatever the device's culture.
+        gameObject.transform.position = new Vector3(float.Parse(p.X, CultureInfo.InvariantCulture), float.Parse(p.Y, CultureInfo.InvariantCulture), float.Parse(p.Z, CultureInfo.InvariantCulture));
 
         Rotation r = m_configIO._currentACP.Pose.Rotation;
-        gameObject.transform.rotation = new Quaternion(float.Parse(r.X), float.Parse(r.Y), float.Parse(r.Z), float.Parse(r.W));
+        gameObject.transform.rotation = new Quaternion(float.Parse(r.X, CultureInfo.InvariantCulture), float.Parse(r.Y, CultureInfo.InvariantCulture), float.Parse(r.Z, CultureInfo.InvariantCulture), float.Parse(r.W, CultureInfo.InvariantCulture));
 
-        float scale = float.Parse(m_configIO._currentACP.Scale);
+        float scale = float.Parse(m_configIO._currentACP.Scale, CultureInfo.InvariantCulture);
         // Scale is uniform; only the x component is read back when uploading.
         gameObject.transform.localScale = new Vector3(scale, scale, scale);
 

@@ -116,8 +116,9 @@ public class CarVisualModeInfoPanelUI : MonoBehaviour
                 // 1, 2, 0.
                 if(_forceTransition || _currentStateInfos.Length > 1)
                 {
+                    // A forced switch shows the first entry that SetInfo set.
+                    _currentInfoIndex = _forceTransition ? _currentInfoIndex : (_currentInfoIndex + 1) % _currentStateInfos.Length;
                     _forceTransition = false;
-                    _currentInfoIndex = (_currentInfoIndex + 1) % _currentStateInfos.Length;
                     Hide(false);
                     // Waits for the fade-out, whose end (or SetInfo) sets the next time.
                     _remainingTimeCurrentInfo = float.MaxValue;

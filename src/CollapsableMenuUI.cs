@@ -95,6 +95,8 @@ public class CollapsableMenuUI : MonoBehaviour
         for (int i = _buttonsList.Count - 1; i >= 0; --i)
         {
             GameObject currentButton = _buttonsList[i].gameObject;
+            // A collapse still running would move the button back and hide it.
+            LeanTween.cancel(currentButton);
 
             if (inmediate)
             {

@@ -318,6 +318,9 @@ public class ColorPickerUIScreen : CanvasFadeUIScreen
 
         if (inmediate)
         {
+            // An animated hide left both faded out, so their alpha is set back at once.
+            LeanTween.alpha(_colorPickerMagnifier, 1f, 0f);
+            LeanTween.alpha(_selectColorButton.gameObject, 1f, 0f);
         }
         else
         {

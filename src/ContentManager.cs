@@ -184,17 +184,21 @@ public class ContentManager : LazySingletonBehaviour<ContentManager> {
         if (!HasUpToDateCachedContent && !IsUsingLocalNetwork) {           
 
             bool downloadIsAllowed = false; 
+            bool isAsking = false;
             string okTranslation = LocalizationManager.GetTranslation(ALERT_OK);
             string cancelTranslation = LocalizationManager.GetTranslation(ALERT_CANCEL);
 
-            NPBinding.UI.ShowAlertDialogWithMultipleButtons(LocalizationManager.GetTranslation(DOWNLOAD_CONSENT_ALERT_TITLE),
-                String.Format(LocalizationManager.GetTranslation(DOWNLOAD_CONSENT_ALERT_DESCRIPTION), this.AssetDownloadSize),
-                new string[] { okTranslation, cancelTranslation}, (button) => {               
-                    downloadIsAllowed = (button == okTranslation);
-                });
-
-
+            // Cancel asks again, since nothing can load without the download.
             while(!downloadIsAllowed) {
+                if (!isAsking) {
+                    isAsking = true;
+                    NPBinding.UI.ShowAlertDialogWithMultipleButtons(LocalizationManager.GetTranslation(DOWNLOAD_CONSENT_ALERT_TITLE),
+                        String.Format(LocalizationManager.GetTranslation(DOWNLOAD_CONSENT_ALERT_DESCRIPTION), this.AssetDownloadSize),
+                        new string[] { okTranslation, cancelTranslation}, (button) => {               
+                            downloadIsAllowed = (button == okTranslation);
+                            isAsking = false;
+                        });
+                }
                 Debug.Log(downloadIsAllowed);
                 yield return new WaitForEndOfFrame();                
             }
@@ -237,20 +241,21 @@ public class ContentManager : LazySingletonBehaviour<ContentManager> {
 
     IEnumerator DownloadTextCoroutine(string downloadUrl, string storagePath, Action<string> OnCompleteSuccess, Action OnCompleteFail, Dictionary<string, string> requiredHeaders = null) {       
 
-        WWW www = new WWW(downloadUrl);
-        yield return www;
+        using (WWW www = new WWW(downloadUrl)) {
+            yield return www;
 
-        if (string.IsNullOrEmpty(www.error)) {
-            File.WriteAllText(storagePath, www.text);
+            if (string.IsNullOrEmpty(www.error)) {
+                File.WriteAllText(storagePath, www.text);
 
-            if (OnCompleteSuccess != null) {
-                OnCompleteSuccess(www.text);
-            }
+                if (OnCompleteSuccess != null) {
+                    OnCompleteSuccess(www.text);
+                }
 
-        } else {
-            Debug.LogWarningFormat("Server not reachable. status: {0}", www.error);
-            if (OnCompleteFail != null) {
-                OnCompleteFail();
+            } else {
+                Debug.LogWarningFormat("Server not reachable. status: {0}", www.error);
+                if (OnCompleteFail != null) {
+                    OnCompleteFail();
+                }
             }
         }
     }

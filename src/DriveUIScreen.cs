@@ -72,6 +72,7 @@ public class DriveUIScreen : CanvasFadeUIScreen
         _currentCarBounds.Encapsulate(_currentCarEngine.wheelRL.bounds);
         _currentCarBounds.Encapsulate(_currentCarEngine.wheelRR.bounds);
         _isAccerelating = false;
+        _isBraking = false;
 
         //the next two steps are awaiting activation for the display of the help finger and calltoaction
         _helpCalloutExit.alpha = 0f;//use a finger and drag the car back into visibility

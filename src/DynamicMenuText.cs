@@ -14,7 +14,7 @@ public class DynamicMenuText : MonoBehaviour
 
     /// <summary>
     /// Starting the coroutine here lets the object run for two frames before it hides itself;
-    /// ShowCarModes turns it back on when a mode is shown.
+    /// ShowCarModes turns it back on when a mode is shown and stops that hide.
     /// </summary>
     private void OnEnable()
     {
@@ -68,6 +68,7 @@ public class DynamicMenuText : MonoBehaviour
             go.gameObject.SetActive(true);
         }
         gameObject.SetActive(true);
+        StopAllCoroutines();
     }
 
     /// <summary>

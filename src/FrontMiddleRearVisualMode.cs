@@ -22,6 +22,13 @@ public class FrontMiddleRearVisualMode : BaseAreaVisualMode
 
     void OnAreaChanged(AreaDefinition area)
     {
+        // A null area means the target is inside the sensor collider, so the sub-state is reset.
+        if (area == null)
+        {
+            ResetState();
+            return;
+        }
+
         ChangeModeState(area.Name);
     }
 

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using QuickType;
 using UnityEngine;
@@ -53,20 +54,20 @@ public class JsonIO : MonoBehaviour
 
     public void SetScale(float scale)
     {
-        _newACP.Scale = scale.ToString();
+        _newACP.Scale = scale.ToString(CultureInfo.InvariantCulture);
     }
 
     public void SetPose(Vector3 position, Quaternion rotation)
     {
         var p = _newACP.Pose.Position;
-        p.X = position.x.ToString();
-        p.Y = position.y.ToString();
-        p.Z = position.z.ToString();
+        p.X = position.x.ToString(CultureInfo.InvariantCulture);
+        p.Y = position.y.ToString(CultureInfo.InvariantCulture);
+        p.Z = position.z.ToString(CultureInfo.InvariantCulture);
         var r = _newACP.Pose.Rotation;
-        r.X = rotation.x.ToString();
-        r.Y = rotation.y.ToString();
-        r.Z = rotation.z.ToString();
-        r.W = rotation.w.ToString();
+        r.X = rotation.x.ToString(CultureInfo.InvariantCulture);
+        r.Y = rotation.y.ToString(CultureInfo.InvariantCulture);
+        r.Z = rotation.z.ToString(CultureInfo.InvariantCulture);
+        r.W = rotation.w.ToString(CultureInfo.InvariantCulture);
     }
 
     public void SetTireDistanceFront(string value) => _newACP.Tire.Distance.Front = value;

@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Area names must be Left or Right; a null area is passed on unchecked.
+/// Area names must be Left or Right; a null area resets the sub-state.
 /// </summary>
 public class LeftRightVisualMode : BaseAreaVisualMode
 {
@@ -23,6 +23,13 @@ public class LeftRightVisualMode : BaseAreaVisualMode
 
     void OnAreaChanged( AreaDefinition area )
     {
+        // A null area means the target is inside the sensor collider, so the sub-state is reset.
+        if (area == null)
+        {
+            ResetState();
+            return;
+        }
+
         ChangeModeState(area.Name);
     }
 

@@ -12,7 +12,8 @@ public class MenuRailDynamicText : SingletonBehaviour<MenuRailDynamicText>
     {
         // Child 0 has to carry DynamicMenuSettings, because ShowCarModes reads these settings.
         _currentMenuSettings = transform.GetChild(0).GetComponent<DynamicMenuSettings>()._menuSettings;
-        // This hides itself two frames after enable; ShowCarModes turns it back on.
+        // This hides itself two frames after enable; ShowCarModes turns it back on and stops that
+        // hide.
         StartCoroutine(Disable());
     }
 
@@ -50,5 +51,6 @@ public class MenuRailDynamicText : SingletonBehaviour<MenuRailDynamicText>
             go.gameObject.SetActive(true);
         }
         gameObject.SetActive(true);
+        StopAllCoroutines();
     }
 }

@@ -232,7 +232,8 @@ public class MenuRailHighlightFollowAndSelect : MonoBehaviour
 
     private void OnLocationAreaChanged(AreaDefinition area)
     {
-        int index = GetAreaIndexByName(area.Name);
+        // A null area (the target inside the sensor collider) matches no entry.
+        int index = area != null ? GetAreaIndexByName(area.Name) : -1;
         if (index >= 0)
         {
             StartCoroutine(SwitchSelectionHighlight(index));
@@ -280,10 +281,11 @@ public class MenuRailHighlightFollowAndSelect : MonoBehaviour
 
         while (t <= 1.0f)
         {
-            // At 4 per second the slide takes about 0.25 s; Clamp01 keeps the offset within 0..1.
+            // At 4 per second the slide takes about 0.25 s; Lerp stops at the target, which may be
+            // past 1 as the texture repeats.
             t += 4.0f * Time.deltaTime;
 
-            float fade = Mathf.Clamp01(Mathf.Lerp(offsetSrc, offsetDst, t));
+            float fade = Mathf.Lerp(offsetSrc, offsetDst, t);
 
            _materialTextBack.mainTextureOffset = new Vector2(0.0f,fade );
 

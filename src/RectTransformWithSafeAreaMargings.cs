@@ -48,17 +48,17 @@ public class RectTransformWithSafeAreaMargings : MonoBehaviour
             if(safeAreaSize.x != Screen.width)
             {
                 float xRatio = safeAreaSize.x / Screen.width;
-                // The whole missing fraction is applied to each side. For example, with a
+                // Half the missing fraction is applied to each side. For example, with a
                 // reference width of 1080 and a safe area that is 90% of the screen, each side
-                // gets 108.
-                leftRightMargin = scaler.referenceResolution.x - (scaler.referenceResolution.x * xRatio);
+                // gets 54.
+                leftRightMargin = (scaler.referenceResolution.x - (scaler.referenceResolution.x * xRatio)) * 0.5f;
             }
 
             float topBottomMargin = 0f;
             if(safeAreaSize.y != Screen.height)
             {
                 float yRatio = safeAreaSize.y / Screen.height;
-                topBottomMargin = scaler.referenceResolution.y - (scaler.referenceResolution.y * yRatio);
+                topBottomMargin = (scaler.referenceResolution.y - (scaler.referenceResolution.y * yRatio)) * 0.5f;
             }
             SetRect(trs, leftRightMargin, topBottomMargin, leftRightMargin, topBottomMargin);
         }        

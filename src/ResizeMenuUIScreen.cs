@@ -109,10 +109,11 @@ public class ResizeMenuUIScreen : CanvasFadeUIScreen
 
     private void EnableInteraction()
     {
+        // Show enables again after SetScaleIndex did, so the handlers are removed first and never
+        // added twice.
+        DisableInteraction();
         _okeyButton.onClick.AddListener(OnOkeyClicked);
         
-        // Add and remove must stay paired: a second add without a remove would call the handlers
-        // twice.
         for (int i = 0; i < _resizeToggles.Length; i++)
         {
             _resizeToggles[i].interactable = true;

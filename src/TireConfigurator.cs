@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -64,47 +65,47 @@ public class TireConfigurator : MonoBehaviour {
 
     public string DistanceFront
     {
-        get => m_distance_front.ToString();
+        get => m_distance_front.ToString(CultureInfo.InvariantCulture);
     }
 
     public string DistanceRear
     {
-        get => m_distance_rear.ToString();
+        get => m_distance_rear.ToString(CultureInfo.InvariantCulture);
     }
 
     public string Height
     {
-        get => m_height.ToString();
+        get => m_height.ToString(CultureInfo.InvariantCulture);
     }
 
     public string CamberFront
     {
-        get => m_camber_front.ToString();
+        get => m_camber_front.ToString(CultureInfo.InvariantCulture);
     }
 
     public string CamberRear
     {
-        get => m_camber_rear.ToString();
+        get => m_camber_rear.ToString(CultureInfo.InvariantCulture);
     }
 
     public string Fl_rot
     {
-        get => m_fl_rot.ToString();
+        get => m_fl_rot.ToString(CultureInfo.InvariantCulture);
     }
 
     public string Fr_rot
     {
-        get => m_fr_rot.ToString();
+        get => m_fr_rot.ToString(CultureInfo.InvariantCulture);
     }
 
     public string Rl_rot
     {
-        get => m_rl_rot.ToString();
+        get => m_rl_rot.ToString(CultureInfo.InvariantCulture);
     }
 
     public string Rr_rot
     {
-        get => m_rr_rot.ToString();
+        get => m_rr_rot.ToString(CultureInfo.InvariantCulture);
     }
 
     // Start is called before the first frame update
@@ -132,17 +133,17 @@ public class TireConfigurator : MonoBehaviour {
         // Checked every frame. If the download never finishes, no stored value is applied.
         yield return new WaitUntil(() => m_configIO.HasFinishedDownloading() == true); // JsonIO is downloading data from cloud
 
-        // float.Parse uses the current culture and throws on null or non-numeric text. That ends
-        // the coroutine before any setter below runs.
-        m_distance_front = float.Parse(m_configIO._currentACP.Tire.Distance.Front);
-        m_distance_rear = float.Parse(m_configIO._currentACP.Tire.Distance.Rear);
-        m_height = float.Parse(m_configIO._currentACP.Tire.Height);
-        m_camber_front = float.Parse(m_configIO._currentACP.Tire.Camber.Front);
-        m_camber_rear = float.Parse(m_configIO._currentACP.Tire.Camber.Rear);
-        m_fl_rot = float.Parse(m_configIO._currentACP.Tire.Rotation.Fl);
-        m_fr_rot = float.Parse(m_configIO._currentACP.Tire.Rotation.Fr);
-        m_rl_rot = float.Parse(m_configIO._currentACP.Tire.Rotation.Rl);
-        m_rr_rot = float.Parse(m_configIO._currentACP.Tire.Rotation.Rr);
+        // The stored values use a dot for decimals, whatever the device's culture. Null or
+        // non-numeric text throws, which ends the coroutine before any setter below runs.
+        m_distance_front = float.Parse(m_configIO._currentACP.Tire.Distance.Front, CultureInfo.InvariantCulture);
+        m_distance_rear = float.Parse(m_configIO._currentACP.Tire.Distance.Rear, CultureInfo.InvariantCulture);
+        m_height = float.Parse(m_configIO._currentACP.Tire.Height, CultureInfo.InvariantCulture);
+        m_camber_front = float.Parse(m_configIO._currentACP.Tire.Camber.Front, CultureInfo.InvariantCulture);
+        m_camber_rear = float.Parse(m_configIO._currentACP.Tire.Camber.Rear, CultureInfo.InvariantCulture);
+        m_fl_rot = float.Parse(m_configIO._currentACP.Tire.Rotation.Fl, CultureInfo.InvariantCulture);
+        m_fr_rot = float.Parse(m_configIO._currentACP.Tire.Rotation.Fr, CultureInfo.InvariantCulture);
+        m_rl_rot = float.Parse(m_configIO._currentACP.Tire.Rotation.Rl, CultureInfo.InvariantCulture);
+        m_rr_rot = float.Parse(m_configIO._currentACP.Tire.Rotation.Rr, CultureInfo.InvariantCulture);
 
         SetDistanceFront(m_distance_front);
         SetDistanceRear(m_distance_rear);
@@ -185,17 +186,17 @@ public class TireConfigurator : MonoBehaviour {
             if (null != m_tireTransforms_RR && null != m_tireTransforms_RL && null != m_tireTransforms_FR && null != m_tireTransforms_FL)
             {
                 InputField tireRotationRRField = m_tireSetupPanel.transform.Find("Tire_RR").GetComponent<InputField>();
-                // rotation.z is the quaternion's z component, in -1..1, not an angle in degrees.
-                tireRotationRRField.SetValue(m_tireTransforms_RR.rotation.z.ToString());
+                // The x angle is what SetRotationRR takes back.
+                tireRotationRRField.SetValue(m_tireTransforms_RR.rotation.eulerAngles.x.ToString());
 
                 InputField tireRotationRLField = m_tireSetupPanel.transform.Find("Tire_RL").GetComponent<InputField>();
-                tireRotationRLField.SetValue(m_tireTransforms_RL.rotation.z.ToString());
+                tireRotationRLField.SetValue(m_tireTransforms_RL.rotation.eulerAngles.x.ToString());
 
                 InputField tireRotationFRField = m_tireSetupPanel.transform.Find("Tire_FR").GetComponent<InputField>();
-                tireRotationFRField.SetValue(m_tireTransforms_FR.rotation.z.ToString());
+                tireRotationFRField.SetValue(m_tireTransforms_FR.rotation.eulerAngles.x.ToString());
 
                 InputField tireRotationFLField = m_tireSetupPanel.transform.Find("Tire_FL").GetComponent<InputField>();
-                tireRotationFLField.SetValue(m_tireTransforms_FL.rotation.z.ToString());
+                tireRotationFLField.SetValue(m_tireTransforms_FL.rotation.eulerAngles.x.ToString());
             }
         }
     }

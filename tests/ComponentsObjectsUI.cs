@@ -92,7 +92,7 @@ public class J27_ObjectHelpers : Parts
     }
 
     [Fact]
-    public void J27_activate_by_touch_steps_scales_while_fingers_match()
+    public void J27_activate_by_touch_steps_scales_once_per_touch_with_matching_fingers()
     {
         ActivateByTouch a = null;
         Build(() =>
@@ -108,6 +108,12 @@ public class J27_ObjectHelpers : Parts
         TouchDown(0, new Vector2(10, 10));
         Frame();
         Equal(Vector3.one, car.localScale);
+        car.localScale = Vector3.one * 5;
+        Frame();
+        Equal(Vector3.one * 5, car.localScale);
+        TouchUp(0);
+        Frames(2);
+        TouchDown(0, new Vector2(10, 10));
         Frame();
         Equal(Vector3.one * 2, car.localScale);
     }
@@ -238,16 +244,16 @@ public class J28_UIHelpers : Parts
     }
 
     [Fact]
-    public void J28_canvas_safe_area_sets_the_reference_resolution_to_the_safe_area_size()
+    public void J28_canvas_safe_area_sets_the_reference_resolution_to_the_design_resolution()
     {
         Notched();
         Build(() => Go("Safe", null, typeof(CanvasScaler), typeof(CanvasScreenSafeArea)));
         Frame();
-        Equal(new Vector2(900, 1800), FindAny("Safe").GetComponent<CanvasScaler>().referenceResolution);
+        Equal(new Vector2(1080, 1920), FindAny("Safe").GetComponent<CanvasScaler>().referenceResolution);
     }
 
     [Fact]
-    public void J28_safe_area_margins_inset_the_panel_by_the_missing_fraction_of_the_reference()
+    public void J28_safe_area_margins_inset_each_side_by_half_the_missing_fraction_of_the_reference()
     {
         Notched();
         RectTransform inset = null;
@@ -257,7 +263,7 @@ public class J28_UIHelpers : Parts
             scaler.referenceResolution = new Vector2(1080, 1920);
             inset = (RectTransform)Go("Panel", scaler.transform, typeof(RectTransform), typeof(RectTransformWithSafeAreaMargings)).transform;
         });
-        Equal((new Vector2(108, 192), new Vector2(-108, -192)), (inset.offsetMin, inset.offsetMax));
+        Equal((new Vector2(54, 96), new Vector2(-54, -96)), (inset.offsetMin, inset.offsetMax));
     }
 
     [Fact]

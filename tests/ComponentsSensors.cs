@@ -159,5 +159,7 @@ public class J14_MenuMeshesAndText : Parts
         Equal((true, false, Color.white, FontStyles.Bold), (text.gameObject.activeSelf, FindAny("Intro").activeSelf, a.color, a.fontStyle));
         Equal((Color.yellow, FontStyles.Underline, tint), (b.color, b.fontStyle, b.transform.GetChild(0).GetComponent<Renderer>().material.GetColor("_TintColor")));
         Equal((Color.gray, Color.red), (text._materialMenuDots.material.color, text._materialMenuHighlight.material.color));
+        Frames(3);
+        True(text.gameObject.activeSelf);
     }
 }

@@ -47,6 +47,8 @@ public class FlowExploreTests : InExplore
         ToExplore();
         Click("Explore/ResizeButton");
         Assert.Equal(State.Resize, Screen);
+        // Shown once, the screen listens once.
+        Assert.Single(((System.Delegate)Engine.Get(F("Resize/Scale1").GetComponentInChildren<ToggleUIPointerEnterEventForward>(), "OnPointerEnter")).GetInvocationList());
         foreach (float s in TouchScale.AvailableModelScales)
         {
             Click("Resize/Scale" + s, 0.1f);
@@ -175,9 +177,9 @@ public class FlowExploreTests : InExplore
             Engine.Frame();
             if (title.text != seen[^1]) seen.Add(title.text);
         }
-        // One step a cycle: the index moves on once per fade-out.
+        // One step a cycle, from the first entry: the index moves on once per fade-out.
         Assert.Equal(new[] { "", seen[1], "", seen[3], "", seen[5], "", seen[1] }, seen.Take(8));
-        Assert.Equal(new[] { "Aerodynamics", "Charging", "Interior" }, new[] { seen[1], seen[3], seen[5] });
+        Assert.Equal(new[] { "Interior", "Aerodynamics", "Charging" }, new[] { seen[1], seen[3], seen[5] });
     }
 
     static Material Paint => C<MeshRenderer>("Body").sharedMaterial;
@@ -198,6 +200,7 @@ public class FlowExploreTests : InExplore
         Assert.False(F("Color/Red").activeSelf);
         Click("Explore/ColorButton");
         Assert.Equal(0.4f, Paint.color.g, 2);
+        Assert.Equal(1f, F("Color/SelectButton").GetComponentInChildren<Graphic>().color.a);
         Click("Overlay/BackButton");
         Assert.Equal(Color.red, Paint.color);
     }

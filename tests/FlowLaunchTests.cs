@@ -128,6 +128,9 @@ public class FlowLaunchTests : World
         Assert.Equal("Download content", NativeUI.Dialogs[0].Title);
         Engine.Wait(0.5f);
         Assert.False(File.Exists(Data("en.json")));
+        NativeUI.Press("Cancel");
+        Engine.Wait(0.5f);
+        Assert.Equal("Download content", Assert.Single(NativeUI.Dialogs).Title);
         NativeUI.Press("OK");
         Until(InMain);
 

@@ -60,7 +60,8 @@ public class RingMenuTests : World
     Transform _viewer;
     MenuRailHighlightFollowAndSelect _ring;
 
-    void Rig(bool sensed)
+    // The sensor's areas are named after near (seen from the origin) and far (from z = 10); the ring has those two, or the given states.
+    void Rig(bool sensed, S near = S.DesignDNA, S far = S.Interior, params S[] states)
     {
         Engine.Build(() =>
         {
@@ -73,9 +74,10 @@ public class RingMenuTests : World
                 sensor = Add<TargetLocationAngleSensor>("Sensor");
                 sensor.transform.position = new Vector3(0, 0, 5);
                 Engine.Set(sensor, "_target", _viewer);
-                Engine.Set(sensor, "_areas", new[] { new AngleAreaDefinition { Name = "DesignDNA", MinAngle = 90, MaxAngle = 270 }, new AngleAreaDefinition { Name = "Interior", MinAngle = 270, MaxAngle = 90 } });
+                Engine.Set(sensor, "_areas", new[] { new AngleAreaDefinition { Name = near.ToString(), MinAngle = 90, MaxAngle = 270 }, new AngleAreaDefinition { Name = far.ToString(), MinAngle = 270, MaxAngle = 90 } });
+                Add<BoxCollider>("Inside", sensor.transform);
             }
-            _ring = Ring(_viewer, sensor, S.DesignDNA, S.Interior);
+            _ring = Ring(_viewer, sensor, states.Length > 0 ? states : new[] { near, far });
             Transform items = Add<DynamicMenuSettings>("Items", Add<MenuRailDynamicText>("RailText").transform).transform;
             items.GetComponent<DynamicMenuSettings>()._menuSettings = new DynamicMenuSettings.MenuSettings
             {
@@ -95,6 +97,7 @@ public class RingMenuTests : World
         Engine.FindAny("ItemDesignDNA").GetComponent<RaycastToTrigger>().OnInputStateChange.AddListener(s => asked = s);
         Engine.Wait(0.5f);
         Assert.Equal(0.25f, _ring._gameObjectTextBack.GetComponent<MeshRenderer>().material.mainTextureOffset.y, 3);
+        Assert.True(_dna.transform.root.gameObject.activeSelf);
         Assert.Equal(FontStyle.Bold, _dna.fontStyle);
         Assert.Equal(Yellow, _dna.color);
         Assert.Equal(FontStyle.Normal, _interior.fontStyle);
@@ -109,6 +112,23 @@ public class RingMenuTests : World
         Assert.Equal(FontStyle.Bold, _interior.fontStyle);
         Assert.Equal(Color.white, _dna.color);
         Assert.Equal(1f, _ring._materialRail.mainTextureOffset.y, 3);
+    }
+
+    [Fact]
+    public void Highlight_slides_past_1_to_an_area_beyond_the_wrap_and_ignores_the_sensor_collider()
+    {
+        // Texture offsets 0.25, 0.5, 0.75, 1.0, 1.25: from Aerodynamics (0.75) to ElectricDrive (1.25).
+        Rig(true, S.Aerodynamics, S.ElectricDrive, S.DesignDNA, S.Interior, S.Aerodynamics, S.Charging, S.ElectricDrive);
+        Material back = _ring._gameObjectTextBack.GetComponent<MeshRenderer>().material;
+        Engine.Wait(0.5f);
+        Assert.Equal(0.75f, back.mainTextureOffset.y, 3);
+        _viewer.position = new Vector3(0, 0, 10);
+        Engine.Wait(0.5f);
+        Assert.Equal(1.25f, back.mainTextureOffset.y, 3);
+        _viewer.position = new Vector3(0, 0, 5);
+        Engine.Wait(0.5f);
+        Assert.Equal(1.25f, back.mainTextureOffset.y, 3);
+        Assert.False(Engine.Logged("Exception"));
     }
 
     [Fact]

@@ -72,6 +72,26 @@ public class VisualModeTests : World
     }
 
     [Fact]
+    public void Entering_the_sensor_collider_resets_the_sub_state_of_each_area_mode()
+    {
+        Rig();
+        Engine.Build(() =>
+        {
+            Transform sensor = Engine.FindAny("Sensor").transform;
+            Add<BoxCollider>("Inside", sensor);
+            FrontMiddleRearVisualMode thirds = Add<FrontMiddleRearVisualMode>("Thirds");
+            Engine.Set(thirds, "_locationSensor", sensor.GetComponent<TargetLocationSensor>());
+            Engine.Set(thirds, "_activateGameObject", new GameObject("ThirdsCommon"));
+        });
+        Engine.Wait(0.5f);
+        Assert.True(_left.activeSelf);
+        _target.position = Vector3.zero;
+        Engine.Wait(0.2f);
+        Assert.False(_left.activeSelf);
+        Assert.False(Engine.Logged("Exception"));
+    }
+
+    [Fact]
     public void Reset_overwrites_a_pending_exit_so_the_next_area_enters_at_once()
     {
         Rig();

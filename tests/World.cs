@@ -23,6 +23,7 @@ public abstract class World
         NativeUI.Reset();
         Analytics.Reset();
         Localization.Reset();
+        System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
     }
 
     protected static T Add<T>(string name, Transform parent = null) where T : Component

@@ -87,6 +87,12 @@ public static class LeanTween
         if (s_updater) s_updater.tweens.RemoveAll(d => d.uniqueId == uniqueId);
     }
 
+    // Cancels every tween on the object, without completing it.
+    public static void cancel(GameObject gameObject)
+    {
+        if (s_updater) s_updater.tweens.RemoveAll(d => d.target == gameObject);
+    }
+
     public static LTDescr move(GameObject gameObject, Vector3 to, float time)
     {
         Transform t = gameObject.transform;
