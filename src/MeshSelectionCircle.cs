@@ -63,12 +63,12 @@ public class MeshSelectionCircle : MonoBehaviour
             var areas = _sensor.GetAreas();
             // The areas are counted by enumerating them, so any enumerable the sensor returns can
             // be used.
-            int num = 0;
+            int areaCount = 0;
             foreach (var area in areas)
             {
-                num++;
+                areaCount++;
             }
-            BuildMenu(num);
+            BuildMenu(areaCount);
         }
     }
 
@@ -102,15 +102,15 @@ public class MeshSelectionCircle : MonoBehaviour
         mb.BuildMesh(mf);
     }
 
-    private void BuildMenu(int num)
+    private void BuildMenu(int areaCount)
     {
-        // Segments per area are floor(64/num + 1), e.g. num=5 gives floor(13.8)=13 and
+        // Segments per area are floor(64/areaCount + 1), e.g. areaCount=5 gives floor(13.8)=13 and
         // totalSegs=65, so the ring can use more than 64 segments.
-        float numSegmentsFloat = _segments / (float)num;
+        float numSegmentsFloat = _segments / (float)areaCount;
         numSegmentsFloat = Mathf.Floor(numSegmentsFloat + 1.0f);
         int numSegments = Mathf.FloorToInt(numSegmentsFloat);
 
-        int totalSegs = num * numSegments;
+        int totalSegs = areaCount * numSegments;
 
         MeshBuilder mb = new MeshBuilder();
 
@@ -185,11 +185,11 @@ public class MeshSelectionCircle : MonoBehaviour
 
         GameObject menuGO = new GameObject("Menu");
         menuGO.transform.parent = transform;
-        var mf3 = menuGO.AddComponent<MeshFilter>();
-        var mr3 = menuGO.AddComponent<MeshRenderer>();
-        mr3.material = _menuMaterial;
+        var mf = menuGO.AddComponent<MeshFilter>();
+        var mr = menuGO.AddComponent<MeshRenderer>();
+        mr.material = _menuMaterial;
 
-        mb.BuildMesh(mf3);
+        mb.BuildMesh(mf);
     }
 
     Vector3 GetVectorFromAngle(float angleNormalized)
