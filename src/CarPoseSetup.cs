@@ -26,8 +26,7 @@ public class CarPoseSetup : MonoBehaviour
         // Polls every frame until the download has finished; it never times out.
         yield return new WaitUntil(delegate ()
         {
-            var result = true;
-            return m_configIO.HasFinishedDownloading().Equals(result);
+            return m_configIO.HasFinishedDownloading();
         });
 
         Position p = m_configIO._currentACP.Pose.Position;

@@ -420,7 +420,7 @@ public class ContentManager : LazySingletonBehaviour<ContentManager> {
         var jsonDict = SimpleJSON.JSON.Parse(jsonContent);
         foreach (var kvp in jsonDict)
         {
-            this.ImportLocalizationTerm(kvp.Key, languageName, ((SimpleJSON.JSONNode)kvp.Value)); 
+            this.ImportLocalizationTerm(kvp.Key, languageName, kvp.Value); 
         }
         source.UpdateDictionary(false);
     }

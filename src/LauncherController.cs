@@ -131,16 +131,15 @@ public class LauncherController : MonoBehaviour
 	{
 		float accumTime = 0f;
 		float sourceAmount = _loadingLogo.fillAmount;
-		float targetAmount = amountTarget;
 
 		while (accumTime < time)
 		{
-			_loadingLogo.fillAmount = Mathf.Lerp(sourceAmount, targetAmount, accumTime / time);
+			_loadingLogo.fillAmount = Mathf.Lerp(sourceAmount, amountTarget, accumTime / time);
 			accumTime += Time.deltaTime;
 			yield return null;
 		}
 
-		_loadingLogo.fillAmount = targetAmount;
+		_loadingLogo.fillAmount = amountTarget;
 		yield return null;
 	}
 

@@ -26,8 +26,7 @@ public class LensFlareAttenuation : MonoBehaviour {
 
   void Update() {
     var distance = (_camera.transform.position - transform.position).magnitude;
-    var scale    = _arcontroller.scale;
-    // The curve takes world distance; the controller scale read above plays no part here.
+    // The curve takes world distance; the controller scale plays no part here.
     var value    = _scaleBrightness * _brightness * _curve.Evaluate(distance);
     SetBrightness(value);
   }

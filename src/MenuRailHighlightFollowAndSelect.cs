@@ -148,8 +148,7 @@ public class MenuRailHighlightFollowAndSelect : MonoBehaviour
     public void OnTapEvent(Vector2 location)
     {
         // Without a main camera the tap is ignored.
-        bool hitSomething = Camera.main != null;
-        if (hitSomething)
+        if (Camera.main != null)
         {
             //transform touch position into ViewportPoint units
             Vector3 p = location;
@@ -182,8 +181,7 @@ public class MenuRailHighlightFollowAndSelect : MonoBehaviour
             }
             else
             {
-                bool isCarPlaced = _allowCarPlacement;
-                if (isCarPlaced)
+                if (_allowCarPlacement)
                 {
                     PlaceCarOnPlaneByCam placeCar = FindObjectOfType<PlaceCarOnPlaneByCam>();
                     // No placement happens in drive mode.

@@ -18,8 +18,6 @@ public class ParticleSystemColorLerp : MonoBehaviour
         for (int i = 0; i < _particleSystems.Length; i++)
         {
             ParticleSystem ps = _particleSystems[i];
-            ParticleSystem.MinMaxCurve curve = ps.velocityOverLifetime.y;
-            var animCurve = curve.curve;
 
             // Only the start colour's single colour is saved, so gradient or two-colour start
             // modes lose their other values when lerped.

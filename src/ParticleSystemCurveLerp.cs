@@ -51,7 +51,7 @@ public class ParticleSystemCurveLerp : MonoBehaviour
             key.value = keyValueY;
             // The key is moved inside a copy of the curve, and assigning vol.y pushes the changed
             // curve back to the system.
-            int id = animCurve.MoveKey(_keyIndex, key);
+            animCurve.MoveKey(_keyIndex, key);
 
             vol.y = curve;
         }

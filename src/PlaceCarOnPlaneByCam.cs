@@ -58,8 +58,7 @@ public class PlaceCarOnPlaneByCam : ARBase
         var planeLayer = GetComponent<BELVIRIA_ARPlaneVisualizer>().planeLayer;
         // Only colliders on the visualizer's plane layer are hit; layer 9 gives mask 1 << 9 = 512.
         var mask = 1 << planeLayer;
-        bool b = Physics.Raycast(ray, out rayHit, float.MaxValue, mask);
-        return b;
+        return Physics.Raycast(ray, out rayHit, float.MaxValue, mask);
     }
 
     /// <summary>

@@ -22,9 +22,8 @@ public class SetupScene : MonoBehaviour {
 
     foreach (var _lightEstimantion in _lightEstimantions) {
       _lightEstimantion.enabled = !(settings.enableLightEstimation == 0);
-      var script                = _lightEstimantion as GlobalLightEstimationTintColor;
-      if (script != null) {
-        script._tintColor = settings.lightTint;
+      if (_lightEstimantion != null) {
+        _lightEstimantion._tintColor = settings.lightTint;
       }
     }
 
