@@ -98,25 +98,24 @@ public class DrivingFocusPointer : SingletonBehaviour<DrivingFocusPointer>
 
             // Distance limits scale with the AR scale; with scale 0.1 and defaults, Found applies
             // between 1.5 and 6.
-            float ARScale = 1.0f * TouchScale.Instance._ARController.scale;
+            float ARScale = TouchScale.Instance._ARController.scale;
             float initialDistance = _initialDistanceToTransformToFinding * ARScale;
-            float minDistanceToPosition = _maxDistanceToTransformTofinding * ARScale;
+            float maxDistance = _maxDistanceToTransformTofinding * ARScale;
 
             if (hitDistanceFromARCam >= initialDistance && hitDistanceFromARCam <= _maxDistanceToTransformTofinding * ARScale)
             {
                 SquareState = FocusState.Found;
 
-                float unclampedDistance = hitDistanceFromARCam;
-                hitDistanceFromARCam = Mathf.Clamp(hitDistanceFromARCam, 0, minDistanceToPosition);
+                hitDistanceFromARCam = Mathf.Clamp(hitDistanceFromARCam, 0, maxDistance);
                 // Tilts the pointer from 75 degrees at the near limit to flat at the far limit;
                 // with limits 1.5 and 6 a hit at 3.75 gives 0.5, halfway.
-                float angleScale = (initialDistance - hitDistanceFromARCam) / (initialDistance - minDistanceToPosition);
+                float angleScale = (initialDistance - hitDistanceFromARCam) / (initialDistance - maxDistance);
                 _foundPointer.transform.GetChild(1).localRotation = Quaternion.Slerp(Quaternion.Euler(75f, 0f, 0f), Quaternion.identity, angleScale);
                 _foundPointer.transform.LookAt(_arCamera.transform.position);
                 // Size grows with distance so the pointer keeps a similar on-screen size.
                 _foundPointer.transform.localScale = _lastKnownScaleFoundPointer * hitDistanceFromARCam * _referenceDistanceScale / ARScale * 5f;
             }
-            else if (hitDistanceFromARCam > minDistanceToPosition)
+            else if (hitDistanceFromARCam > maxDistance)
             {
                 SquareState = FocusState.Finding;
                 _foundPointer.transform.GetChild(1).localRotation = Quaternion.Euler(new Vector3(90, 0, 0));

@@ -7,7 +7,7 @@ using System.Text;
 /// </summary>
 public class ShowFPS : MonoBehaviour {
   public Text __text;
-  float _time = 5.0f;
+  float _time = _timeReset;
   const float _timeReset = 5.0f;
 
   int[]               _slotCounter;

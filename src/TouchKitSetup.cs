@@ -63,7 +63,6 @@ public class TouchKitSetup : SingletonBehaviour<TouchKitSetup> {
   /// The rotation center follows the tracked object on screen.
   /// </summary>
   void Update() {
-    var _rotationRecognizer = this._rotationRecognizer;
     if (Camera.main != null) {
       _rotationRecognizer.targetPosition = Camera.main.WorldToScreenPoint(_trackedObject.position);
     }
@@ -92,8 +91,8 @@ public class TouchKitSetup : SingletonBehaviour<TouchKitSetup> {
 
     gesture.gestureRecognizedEvent += (TKOneFingerRotationRecognizer r) => {
       Vector2 touchPosition = r.touchLocation();
-      bool recognize = EventSystemExt.IsPointerOverUIObject(touchPosition);
-      if (recognize) {
+      bool isOverUI = EventSystemExt.IsPointerOverUIObject(touchPosition);
+      if (isOverUI) {
         r.reset(); // ignore any event triggered by clicked on UI
       }
       else if (IsTouchGestureEnabled(TouchGesture.Rotation)) {
@@ -167,8 +166,8 @@ public class TouchKitSetup : SingletonBehaviour<TouchKitSetup> {
       }
 
       var touchPosition = r.touchLocation();
-      bool recognize = EventSystemExt.IsPointerOverUIObject(touchPosition);
-      if (!recognize) {
+      bool isOverUI = EventSystemExt.IsPointerOverUIObject(touchPosition);
+      if (!isOverUI) {
         _onTapEvent.Invoke(touchPosition);
       }
     };
