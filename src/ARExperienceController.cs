@@ -36,16 +36,16 @@ public class ARExperienceController : SingletonBehaviour<ARExperienceController>
 
     private void SetInteraction(bool enable)
     {
-        SingletonBehaviour<TouchKitSetup>.Instance.EnableTap(enable);
-        SingletonBehaviour<TouchKitSetup>.Instance.EnableSwipe(enable);
-        SingletonBehaviour<TouchScale>.Instance.enabled = enable;
-        SingletonBehaviour<CarModeController>.Instance.Interactable = enable;
+        TouchKitSetup.Instance.EnableTap(enable);
+        TouchKitSetup.Instance.EnableSwipe(enable);
+        TouchScale.Instance.enabled = enable;
+        CarModeController.Instance.Interactable = enable;
     }
 
     // Follows the intro screens: scan until a plane is found, place until the car is set down, then resize.
     private void Update()
     {
-        var screens = SingletonBehaviour<UIScreenController>.Instance;
+        var screens = UIScreenController.Instance;
         if (screens == null)
         {
             return;

@@ -18,7 +18,7 @@ public class BaseAreaVisualMode : CarVisualMode {
         _activateGameObject.SetActive(true);
         if( _commonInfoSets.Count > 0 )
         {
-            SingletonBehaviour<UIScreenController>.Instance.SetExplorationInfo(_commonInfoSets.ToArray());
+            UIScreenController.Instance.SetExplorationInfo(_commonInfoSets.ToArray());
         }
     }
 
@@ -27,9 +27,9 @@ public class BaseAreaVisualMode : CarVisualMode {
         _activateGameObject.SetActive(false);
         // The null check covers teardown, when the UI controller singleton may already be
         // destroyed.
-        if (SingletonBehaviour<UIScreenController>.Instance != null)
+        if (UIScreenController.Instance != null)
         {
-            SingletonBehaviour<UIScreenController>.Instance.ClearExplorationInfo(false);
+            UIScreenController.Instance.ClearExplorationInfo(false);
         }
     }
 }

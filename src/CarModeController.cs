@@ -174,12 +174,12 @@ public class CarModeController : SingletonBehaviour<CarModeController>
 
         // The tutorial arrows appear once per install, and only while the scale is below 1; the
         // flag is saved right away so they do not appear again.
-        if (LazySingletonBehaviour<AppState>.Instance.GetSettingState("SeenRingMenuTutorial", false) == false
-             && SingletonBehaviour<TouchScale>.Instance.GetCurrentScale() < 1)
+        if (AppState.Instance.GetSettingState("SeenRingMenuTutorial", false) == false
+             && TouchScale.Instance.GetCurrentScale() < 1)
         {
             _ringMenuTutorialArrows.SetActive(true);
-            LazySingletonBehaviour<AppState>.Instance.SetSettingState("SeenRingMenuTutorial", true);
-            LazySingletonBehaviour<AppState>.Instance.Save();
+            AppState.Instance.SetSettingState("SeenRingMenuTutorial", true);
+            AppState.Instance.Save();
         }
     }
 
@@ -187,15 +187,15 @@ public class CarModeController : SingletonBehaviour<CarModeController>
     {
         // Scaling the car to 1 or more hides the arrows; if it drops below 1 later, the one-time
         // tutorial can still be shown.
-        if (SingletonBehaviour<TouchScale>.Instance.GetCurrentScale() >= 1)
+        if (TouchScale.Instance.GetCurrentScale() >= 1)
         {
             _ringMenuTutorialArrows.SetActive(false);
         }
-        else if (LazySingletonBehaviour<AppState>.Instance.GetSettingState("SeenRingMenuTutorial", false) == false)
+        else if (AppState.Instance.GetSettingState("SeenRingMenuTutorial", false) == false)
         {
             _ringMenuTutorialArrows.SetActive(true);
-            LazySingletonBehaviour<AppState>.Instance.SetSettingState("SeenRingMenuTutorial", true);
-            LazySingletonBehaviour<AppState>.Instance.Save();
+            AppState.Instance.SetSettingState("SeenRingMenuTutorial", true);
+            AppState.Instance.Save();
         }
     }
 

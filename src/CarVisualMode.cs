@@ -104,7 +104,7 @@ public class CarVisualMode : MonoBehaviour
 
         if( _currentStateDefinition.InfoSets.Count > 0 )
         {
-            SingletonBehaviour<UIScreenController>.Instance.SetExplorationInfo(_currentStateDefinition.InfoSets.ToArray());
+            UIScreenController.Instance.SetExplorationInfo(_currentStateDefinition.InfoSets.ToArray());
         }
     }
 

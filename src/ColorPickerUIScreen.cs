@@ -110,7 +110,7 @@ public class ColorPickerUIScreen : CanvasFadeUIScreen
 
         _switchMode.SwitchToNewMode(CarModeController.CarModeState.Default);
 
-        SingletonBehaviour<CarModeController>.Instance.ShowRingMenu(false);
+        CarModeController.Instance.ShowRingMenu(false);
 
         yield return base.Show();
 
@@ -139,7 +139,7 @@ public class ColorPickerUIScreen : CanvasFadeUIScreen
         Collapse(false);
 
         HideColorPicker(false);
-        SingletonBehaviour<CarModeController>.Instance.ShowRingMenu(true);
+        CarModeController.Instance.ShowRingMenu(true);
 
         _switchMode.RestoreToOldMode();
 
@@ -235,17 +235,17 @@ public class ColorPickerUIScreen : CanvasFadeUIScreen
 
     private void OnSettingsClicked()
     {
-        SingletonBehaviour<UIScreenController>.Instance.SetScreen(UIScreenController.ScreenState.Settings, true);
+        UIScreenController.Instance.SetScreen(UIScreenController.ScreenState.Settings, true);
     }
 
     private void OnTutorialClicked()
     {
-        SingletonBehaviour<UIScreenController>.Instance.SetScreen(UIScreenController.ScreenState.ExploreTutorial, true);
+        UIScreenController.Instance.SetScreen(UIScreenController.ScreenState.ExploreTutorial, true);
     }
 
     private void OnResizeClicked()
     {
-        SingletonBehaviour<UIScreenController>.Instance.SetScreen(UIScreenController.ScreenState.Resize, true);
+        UIScreenController.Instance.SetScreen(UIScreenController.ScreenState.Resize, true);
     }
 
     /// <summary>
@@ -314,7 +314,7 @@ public class ColorPickerUIScreen : CanvasFadeUIScreen
 
         // The title is shown in the HUD only while the picker is open, and HideColorPicker sets
         // the HUD back to the back button alone.
-        SingletonBehaviour<UIScreenController>.Instance.OverrideOverlaySettings(OverlayUIScreen.HudOption.Back | OverlayUIScreen.HudOption.Title);
+        UIScreenController.Instance.OverrideOverlaySettings(OverlayUIScreen.HudOption.Back | OverlayUIScreen.HudOption.Title);
 
         if (inmediate)
         {
@@ -336,7 +336,7 @@ public class ColorPickerUIScreen : CanvasFadeUIScreen
         _carColorPicker.gameObject.SetActive(false);
         _isShowingColorPicker = false;
 
-        SingletonBehaviour<UIScreenController>.Instance.OverrideOverlaySettings(OverlayUIScreen.HudOption.Back);
+        UIScreenController.Instance.OverrideOverlaySettings(OverlayUIScreen.HudOption.Back);
 
         if (inmediate)
         {

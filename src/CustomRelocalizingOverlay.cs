@@ -16,7 +16,7 @@ public class CustomRelocalizingOverlay : MonoBehaviour
     {
         if (null != m_relocalizationOverlay)
         {
-            if (m_relocalizationOverlay.activeSelf && SingletonBehaviour<ARExperienceController>.Instance.GetARState())
+            if (m_relocalizationOverlay.activeSelf && ARExperienceController.Instance.GetARState())
             {
                 //Reload the scene once the overlay has been displayed longer than the restart timeout
                 float now = Time.realtimeSinceStartup;

@@ -57,6 +57,6 @@ public class DialogARVisualizerHintUIScreen : CanvasFadeUIScreen
 
     private void OnContinueClicked()
     {
-        SingletonBehaviour<UIScreenController>.Instance.SetScreen(_screenNavigationTarget, false);
+        UIScreenController.Instance.SetScreen(_screenNavigationTarget, false);
     }
 }

@@ -45,15 +45,15 @@ public class DialogMenuUIScreen : CanvasFadeUIScreen
 
     private void OnOkeyClicked()
     {
-        SingletonBehaviour<UIScreenController>.Instance.SetScreen(_screenNavigationTarget, false);
+        UIScreenController.Instance.SetScreen(_screenNavigationTarget, false);
 
         // The screen stack is overridden after the screen change, so confirming here leaves no
         // history to go back through.
-        SingletonBehaviour<UIScreenController>.Instance.OverrideScreensStack(null);
+        UIScreenController.Instance.OverrideScreensStack(null);
     }
 
     private void OnCancelClicked()
     {
-        SingletonBehaviour<UIScreenController>.Instance.RestorePreviousScreen();
+        UIScreenController.Instance.RestorePreviousScreen();
     }
 }

@@ -233,7 +233,7 @@ public class DriveUIScreen : CanvasFadeUIScreen
     {
         // Pinch scaling is turned off while driving so touches reach the drive controls, and
         // DisableInteraction turns it back on.
-        SingletonBehaviour<TouchScale>.Instance.enabled = false;
+        TouchScale.Instance.enabled = false;
         _accelerateButton.OnPointerDownEvent += OnAccelerateStarted;
         _accelerateButton.OnPointerUpEvent += OnAccelerateEnded;
         _brakeButton.OnPointerDownEvent += OnBrakeStarted;
@@ -243,7 +243,7 @@ public class DriveUIScreen : CanvasFadeUIScreen
 
     private void DisableInteraction()
     {
-        SingletonBehaviour<TouchScale>.Instance.enabled = true;
+        TouchScale.Instance.enabled = true;
         _accelerateButton.OnPointerDownEvent -= OnAccelerateStarted;
         _accelerateButton.OnPointerUpEvent -= OnAccelerateEnded;
         _brakeButton.OnPointerDownEvent -= OnBrakeStarted;

@@ -73,7 +73,7 @@ public class LanguageMenuUIScreen : CanvasFadeUIScreen
         DisableInteraction();
         yield return base.Hide();
         // Restores the menu rail text and forces a full relocalize once the picker has closed.
-        SingletonBehaviour<MenuRailDynamicText>.Instance.gameObject.SetActive(true);
+        MenuRailDynamicText.Instance.gameObject.SetActive(true);
         LocalizationManager.LocalizeAll(true);
     }
 
@@ -91,7 +91,7 @@ public class LanguageMenuUIScreen : CanvasFadeUIScreen
         // Relocalizes immediately so the open screens show the new language before the picker
         // closes.
         LocalizationManager.LocalizeAll(false);
-        SingletonBehaviour<UIScreenController>.Instance.SetOverlayTitle(LocalizationManager.GetTranslation("LanguageLabel"));
+        UIScreenController.Instance.SetOverlayTitle(LocalizationManager.GetTranslation("LanguageLabel"));
 
         foreach (var languageButton in _languageButtons)
         {

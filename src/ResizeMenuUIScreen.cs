@@ -89,7 +89,7 @@ public class ResizeMenuUIScreen : CanvasFadeUIScreen
 
         // The screen must be active before setting the index, so the toggle matches the current
         // scale without a resize.
-        SetScaleIndex(SingletonBehaviour<TouchScale>.Instance.GetCurrentScale());
+        SetScaleIndex(TouchScale.Instance.GetCurrentScale());
 
         yield return base.Show();
 
@@ -134,12 +134,12 @@ public class ResizeMenuUIScreen : CanvasFadeUIScreen
 
     private void OnOkeyClicked()
     {
-        SingletonBehaviour<UIScreenController>.Instance.SetScreen(UIScreenController.ScreenState.Explore, false);
+        UIScreenController.Instance.SetScreen(UIScreenController.ScreenState.Explore, false);
     }
 
     private void Resize(int scaleIndex)
     {
-        SingletonBehaviour<TouchScale>.Instance.SetScale(scaleIndex);
+        TouchScale.Instance.SetScale(scaleIndex);
     }
 
     /// <summary>

@@ -95,27 +95,27 @@ public class RestartMenuUIScreen : CanvasFadeUIScreen
 
 	private void OnRepositionClicked()
     {
-        WelsaLor.UtilityKit.SingletonBehaviour<UIScreenController>.Instance.SetScreen(UIScreenController.ScreenState.IntroScan);
+        UIScreenController.Instance.SetScreen(UIScreenController.ScreenState.IntroScan);
         // After going back to scanning, the stack is replaced so going back leads only to Main,
         // not to this menu.
-        WelsaLor.UtilityKit.SingletonBehaviour<UIScreenController>.Instance.OverrideScreensStack(new UIScreenController.ScreenState[] { 
+        UIScreenController.Instance.OverrideScreensStack(new UIScreenController.ScreenState[] { 
             UIScreenController.ScreenState.Main
         });
     }
     
 	private void OnLanguageClicked()
     {
-        WelsaLor.UtilityKit.SingletonBehaviour<UIScreenController>.Instance.SetScreen(UIScreenController.ScreenState.Language, true);
+        UIScreenController.Instance.SetScreen(UIScreenController.ScreenState.Language, true);
     }
 
 	private void OnImprintClicked()
     {
-        WelsaLor.UtilityKit.SingletonBehaviour<UIScreenController>.Instance.SetScreen(UIScreenController.ScreenState.Imprint, true);
+        UIScreenController.Instance.SetScreen(UIScreenController.ScreenState.Imprint, true);
     }
     
 	private void OnRestartClicked()
     {
-        WelsaLor.UtilityKit.SingletonBehaviour<UIScreenController>.Instance.SetScreen(
+        UIScreenController.Instance.SetScreen(
             UIScreenController.ScreenState.ReturnToMain,
             true);
     }

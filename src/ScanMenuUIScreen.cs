@@ -58,7 +58,7 @@ public class ScanMenuUIScreen : CanvasFadeUIScreen
 
         // On success, animation 1 plays for 0.75s before fading out; otherwise a visible tip gets
         // 0.25s to fade.
-        if (SingletonBehaviour<ARExperienceController>.Instance.IsPlaneDetected())
+        if (ARExperienceController.Instance.IsPlaneDetected())
         {
             _spriteAnimator.Play(1);
             yield return new WaitForSeconds(0.75f);

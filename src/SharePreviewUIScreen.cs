@@ -37,7 +37,7 @@ public class SharePreviewUIScreen : CanvasFadeUIScreen
         CleanupScreenshotImage();
         _shareButton.gameObject.SetActive(true);
 
-        SingletonBehaviour<CarModeController>.Instance.ShowRingMenu(false);
+        CarModeController.Instance.ShowRingMenu(false);
 
         yield return base.Show();
 
@@ -48,7 +48,7 @@ public class SharePreviewUIScreen : CanvasFadeUIScreen
     {
         DisableInteraction();
 
-        SingletonBehaviour<CarModeController>.Instance.ShowRingMenu(true);
+        CarModeController.Instance.ShowRingMenu(true);
 
         yield return base.Hide();
 
@@ -81,15 +81,15 @@ public class SharePreviewUIScreen : CanvasFadeUIScreen
     private IEnumerator ShareScreen()
     {
         // AR input is blocked for the whole capture and share-sheet setup.
-        SingletonBehaviour<ARExperienceController>.Instance.DisableInteraction();
+        ARExperienceController.Instance.DisableInteraction();
         yield return StartCoroutine(CaptureScreenshotCoroutine());
-        SingletonBehaviour<ARExperienceController>.Instance.EnableInteraction();
+        ARExperienceController.Instance.EnableInteraction();
     }
 
     void OnFinishedSharing(eShareResult _result)
     {
-        SingletonBehaviour<UIScreenController>.Instance.SetScreen(UIScreenController.ScreenState.IntroScan);
-        SingletonBehaviour<UIScreenController>.Instance.OverrideScreensStack(new UIScreenController.ScreenState[] { 
+        UIScreenController.Instance.SetScreen(UIScreenController.ScreenState.IntroScan);
+        UIScreenController.Instance.OverrideScreensStack(new UIScreenController.ScreenState[] { 
             UIScreenController.ScreenState.Main
         });
     }
@@ -100,7 +100,7 @@ public class SharePreviewUIScreen : CanvasFadeUIScreen
         // pixels.
         yield return new WaitForEndOfFrame();
 
-        SingletonBehaviour<UIScreenController>.Instance.OverrideOverlaySettings(OverlayUIScreen.HudOption.None);
+        UIScreenController.Instance.OverrideOverlaySettings(OverlayUIScreen.HudOption.None);
         _shareButton.gameObject.SetActive(false);
 
         // A second end-of-frame wait makes ReadPixels read a frame drawn without the HUD and

@@ -71,7 +71,7 @@ public class TouchScale : SingletonBehaviour<TouchScale> {
   }
 
   void ShowScaleOnResizeMenu(int index) {
-    var menu = SingletonBehaviour<UIScreenController>.Instance.GetComponentInChildren<ResizeMenuUIScreen>();
+    var menu = UIScreenController.Instance.GetComponentInChildren<ResizeMenuUIScreen>();
     if (menu != null) {
       menu.SetScaleIndex(index);
     }

@@ -55,7 +55,7 @@ public class TutorialMenuUIScreen : CanvasFadeUIScreen
 
     private void OnOkeyClicked()
     {
-        WelsaLor.UtilityKit.SingletonBehaviour<UIScreenController>.Instance.SetScreen(_screenNavigationTarget, true);
+        UIScreenController.Instance.SetScreen(_screenNavigationTarget, true);
     }
 
     #endregion
