@@ -5,13 +5,13 @@ public class AnimateRotation : MonoBehaviour {
 	public float _speed;
 	public Axis _axis;
 
-	float _time;
+	float _angle;
 
 	void Update () 
 	{
 		// Holds this frame's angle in degrees, so the speed does not depend on frame rate.
-		_time = _speed * Time.deltaTime;
-		Vector3 rr = new Vector3(_axis == Axis.X ? _time : 0.0f, _axis == Axis.Y ? _time : 0.0f, _axis == Axis.Z ? _time : 0.0f);
+		_angle = _speed * Time.deltaTime;
+		Vector3 rr = new Vector3(_axis == Axis.X ? _angle : 0.0f, _axis == Axis.Y ? _angle : 0.0f, _axis == Axis.Z ? _angle : 0.0f);
 		foreach (var t in _animateTransforms)
 		{
 			t.Rotate(rr);

@@ -283,9 +283,9 @@ public class MenuRailHighlightFollowAndSelect : MonoBehaviour
             // past 1 as the texture repeats.
             t += 4.0f * Time.deltaTime;
 
-            float fade = Mathf.Lerp(offsetSrc, offsetDst, t);
+            float offset = Mathf.Lerp(offsetSrc, offsetDst, t);
 
-           _materialTextBack.mainTextureOffset = new Vector2(0.0f,fade );
+           _materialTextBack.mainTextureOffset = new Vector2(0.0f,offset );
 
             yield return null;
         }
