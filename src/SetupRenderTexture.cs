@@ -15,7 +15,7 @@ public class SetupRenderTexture : MonoBehaviour {
     int width  = Screen.width;
     int opps   = Screen.height;
 
-    float ratio = (float)width / (float)opps;
+    float ratio = (float)width / opps;
     // Example: a 2160x1080 screen with height 1080 gives a ratio of 2 and a 2160x1080 texture.
     width  = Mathf.FloorToInt(ratio * height);
     opps   = height;
